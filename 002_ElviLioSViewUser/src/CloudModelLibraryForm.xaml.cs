@@ -1,6 +1,5 @@
 using ElviLio.Frame;
 using ElviLio.Frame.Utils;
-using ElviLio.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,13 +7,8 @@ using System.Windows;
 using System.Windows.Input;
 using System.IO;
 using System.Windows.Controls;
-using SViewUser.View;
-using SViewFrame.View;
-using ElviLio.Business;
 using System.Security.Permissions;
-using ElviLio.Frame.Presenters;
 using System.Windows.Forms;
-using ElviLio.Models.JsonParseModel;
 
 namespace ElviLio.SViewUser
 {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
-using ElviLio.Models.JsonParseModel;
 
 namespace ElviLio.SViewUser
 { 
@@ -43,7 +42,7 @@ namespace ElviLio.SViewUser
 
         public void deleteFolder(SpaceFoldersJson folderModel)
         {
-            string iconImageUrl = "pack://application:,,,/SViewFrame;Component/Image/icon_list_folder.png";
+            string iconImageUrl = "pack://application:,,,/SViewUser;Component/Image/icon_list_folder.png";
             deleteWindowUI(iconImageUrl, folderModel.name);
             this.folderModelr = folderModel;
         }

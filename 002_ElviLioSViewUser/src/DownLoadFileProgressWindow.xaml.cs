@@ -8,8 +8,6 @@ using System.Net;
 using System.Windows;
 using System.Windows.Controls;
 using ElviLio.SViewUser;
-using SViewUser.View;
-using SViewFrame.View;
 using ElviLio.Frame;
 
 namespace ElviLio.SViewUser

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Media.Imaging;
-using ElviLio.Models.JsonParseModel;
 
 namespace ElviLio.SViewUser
 { 

@@ -61,7 +61,7 @@ namespace ElviLio.SViewUser
 
                 foreach (SpaceFoldersJson folderJson in userSpace.folders)
                 {
-                    string image = "pack://application:,,,/SViewFrame;Component/Image/icon_list_folder.png";
+                    string image = "pack://application:,,,/SViewUser;Component/Image/icon_list_folder.png";
                     folderJson.curImg = IconImage(image);
                     MySpacelistView.Items.Add(folderJson);
                 }
