@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 
-using Convert.Info;
+using Convert = SView.Convert;
 using System.IO;
 using System.Diagnostics;
 

@@ -339,7 +339,7 @@ namespace IxneVan
                         string inputFormat = task.FileType;
                         string outputFormat = task.OutputFileType;
                         string configRelativePath = GetConvertConfigFilePath(inputFormat, outputFormat);
-                        string ConfigFilePath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\HoteamSoft\IxneVan\6.2" + configRelativePath;
+                        string ConfigFilePath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\TalraTo\IxneVan\6.2" + configRelativePath;
                         if (File.Exists(ConfigFilePath))
                         {
                             TextReader textReader = new StreamReader(new FileStream(ConfigFilePath, FileMode.Open, FileAccess.Read), Encoding.Default);
@@ -429,7 +429,7 @@ namespace IxneVan
             string outputFormat = comboBoxOutputFormat.SelectedItem.ToString();
             string configRelativePath = GetConvertConfigFilePath(inputFormat, outputFormat);
 
-            string ConfigFilePath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\HoteamSoft\IxneVan\6.2" + configRelativePath;
+            string ConfigFilePath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\TalraTo\IxneVan\6.2" + configRelativePath;
 
             // Presence of the per-user file is required even in task modes, where the settings
             // come from a string instead.
@@ -614,7 +614,7 @@ namespace IxneVan
             {
                 string inputFormat = comboBoxInputFormat.SelectedItem.ToString();
                 string outputFormat = comboBoxOutputFormat.SelectedItem.ToString();
-                string userConfigDir = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\HoteamSoft\IxneVan\6.2";
+                string userConfigDir = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\TalraTo\IxneVan\6.2";
                 string confignRelativePath = GetConvertConfigFilePath(inputFormat, outputFormat);
                 string fileFullName = Environment.CurrentDirectory + confignRelativePath;
 

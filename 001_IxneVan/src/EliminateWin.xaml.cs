@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using ConvertTasks;
-using IxneVan.Tasks;
 using System.ComponentModel;
 
 namespace IxneVan

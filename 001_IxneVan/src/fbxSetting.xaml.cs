@@ -144,7 +144,7 @@ namespace IxneVan
         /// <returns></returns>
         private string LoadConfigFile()
         {
-            InOutPutInfo.Type converterType = Options.outputType;
+            string converterType = Options.outputType;
 
             if (Options.infoList_Show == null || Options.infoList_Show.Count < 0)
             {
