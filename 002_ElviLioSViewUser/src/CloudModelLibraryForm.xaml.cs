@@ -17,8 +17,8 @@ namespace ElviLio.SViewUser
     /// </summary>
     public partial class CloudModelLibraryForm : Window
     {
-        private string cloudUrl = "http://cloud.example/ASView/getSvlList.jsp";
-        private string valdedexSViewWebUrl = "http://portal.example/Home/Sview/index";
+        private string cloudUrl = System.Configuration.ConfigurationManager.AppSettings["CloudModelListUrl"] ?? "http://cloud.example/ASView/getSvlList.jsp";
+        private string valdedexSViewWebUrl = System.Configuration.ConfigurationManager.AppSettings["CloudModelWebUrl"] ?? "http://portal.example/Home/Sview/index";
         public string savePath = UserUtility.DownloadDirectory;
 
         public delegate void OpenFileHandler(String[] fileNames);

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Threading;
 using System.Windows;
+using IxneVan;
 
 namespace SVLConverter
 {
@@ -31,6 +34,17 @@ namespace SVLConverter
                 MessageBox.Show(FindResource("programruning").ToString());
                 System.Environment.Exit(0);
             }
+
+            // Settings, task database, format table, per-user converter settings and language.
+            Options.ReadOptions();
+            if (!File.Exists(Options.defaultConfigPath))
+            {
+                Options.InitDefaultConfigPath();
+            }
+            // The input files' filter: all formats first, then each format.
+            List<string> listFilter = new List<string> { FindResource("allformats") + "|" };
+            Options.ReadFilter(Environment.CurrentDirectory + "\\Filter.xml", listFilter);
+            Options.openFilter = string.Concat(listFilter);
         }
 
         [STAThread]      //加上这个特性. 表示该线程主要用于创建和传送Ole对象,在程序中创建STA线程(一个线程只拥有一个窗体)
