@@ -62,7 +62,7 @@ namespace ElviLio.SViewUser
             using (QRCodeData data = generator.CreateQrCode(text, QRCodeGenerator.ECCLevel.M))
             using (QRCode code = new QRCode(data))
             {
-                return code.GetGraphic(Math.Max(1, size / data.ModuleMatrix.Count));
+                return code.GetGraphic(Math.Max(1, (int)Math.Round((double)size / data.ModuleMatrix.Count)));
             }
         }
     }
