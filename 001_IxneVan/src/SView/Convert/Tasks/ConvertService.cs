@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
@@ -121,13 +120,15 @@ namespace SView.Convert.Tasks
             string outputFile = Util.GetSvlFilePath(task);
             string converter = Environment.CurrentDirectory + Path.ChangeExtension(info.ConfigFile, ".exe");
             string configFile = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\TalraTo\\IxneVan\\6.2" + info.ConfigFile;
-            if (!string.IsNullOrEmpty(task.StrConfig))
-            {
-                configFile = Path.GetTempFileName();
-                File.WriteAllText(configFile, task.StrConfig);
-            }
+            string taskConfigFile = null;
             try
             {
+                if (!string.IsNullOrEmpty(task.StrConfig))
+                {
+                    taskConfigFile = Path.GetTempFileName();
+                    File.WriteAllText(taskConfigFile, task.StrConfig);
+                    configFile = taskConfigFile;
+                }
                 ProcessStartInfo startInfo = new ProcessStartInfo(converter, string.Format("\"{0}\" \"{1}\" \"{2}\"", task.FilePath, outputFile, configFile));
                 startInfo.UseShellExecute = false;
                 startInfo.CreateNoWindow = true;
@@ -142,15 +143,17 @@ namespace SView.Convert.Tasks
                 task.SvlFileSize = ConvertTask.SizeText(new FileInfo(outputFile).Length);
                 return true;
             }
-            catch (Win32Exception)
+            catch (Exception)
             {
+                // A converter that cannot be started, or a settings file that cannot be written,
+                // fails the task; the run's thread must not end the program.
                 return false;
             }
             finally
             {
-                if (!string.IsNullOrEmpty(task.StrConfig))
+                if (taskConfigFile != null)
                 {
-                    File.Delete(configFile);
+                    File.Delete(taskConfigFile);
                 }
             }
         }
