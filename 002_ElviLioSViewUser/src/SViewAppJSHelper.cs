@@ -68,7 +68,7 @@ namespace ElviLio.SViewUser
         //检查文件是否已存在
         private bool FileExist(string path, string chineseName, string size)
         {
-            string paths = path + Path.GetFileName(chineseName + ".svp");
+            string paths = string.Format("{0}\\{1}", path, Path.GetFileName(chineseName + ".svp"));
             if (System.IO.File.Exists(paths))
             {
                 FileInfo tempFile = new FileInfo(paths);
