@@ -67,6 +67,10 @@ namespace ElviLio.SViewUser
 
         private void UILoadData()
         {
+            if (!string.IsNullOrEmpty(image))
+            {
+                imageUserHead.Source = new BitmapImage(new Uri(image, UriKind.Absolute));
+            }
         }
         public UserInfoWindow()
         {
