@@ -20,26 +20,28 @@ namespace ElviLio.SViewUser
 
         private string redirectUri = "http://login.example/qq/callback";
 
+        private string graphUrl = System.Configuration.ConfigurationManager.AppSettings["QQGraphUrl"] ?? "https://graph.qq.com/";
+
         public QQForm()
         {
             InitializeComponent();
-            QQWebBrowser.Navigate(new Uri("https://graph.qq.com/oauth2.0/authorize?response_type=code&client_id=" + appid + "&redirect_uri=" + Uri.EscapeDataString(redirectUri) + "&state=123456"));
+            QQWebBrowser.Navigate(new Uri(graphUrl + "oauth2.0/authorize?response_type=code&client_id=" + appid + "&redirect_uri=" + Uri.EscapeDataString(redirectUri) + "&state=123456"));
         }
 
         protected OAuth_Token Get_token(string code)
         {//获取access_token
-            string url = "https://graph.qq.com/oauth2.0/token?grant_type=authorization_code&client_id=" + appid + "&client_secret=" + appkey + "&code=" + code + "&redirect_uri=" + Uri.EscapeDataString(redirectUri) + "&fmt=json";
+            string url = graphUrl + "oauth2.0/token?grant_type=authorization_code&client_id=" + appid + "&client_secret=" + appkey + "&code=" + code + "&redirect_uri=" + Uri.EscapeDataString(redirectUri) + "&fmt=json";
             return JSONHelper.ParseFromJson<OAuth_Token>(GetJson(url));
         }
 
         protected OAuth_Token Get_openid(string accessToken)
         {//获取openid
-            return JSONHelper.ParseFromJson<OAuth_Token>(GetJson("https://graph.qq.com/oauth2.0/me?access_token=" + accessToken + "&fmt=json"));
+            return JSONHelper.ParseFromJson<OAuth_Token>(GetJson(graphUrl + "oauth2.0/me?access_token=" + accessToken + "&fmt=json"));
         }
 
         protected OAuthUser Get_UserInfo(string accessToken, string openid)
         {//拉取用户信息
-            string url = "https://graph.qq.com/user/get_user_info?access_token=" + accessToken + "&oauth_consumer_key=" + appid + "&openid=" + openid;
+            string url = graphUrl + "user/get_user_info?access_token=" + accessToken + "&oauth_consumer_key=" + appid + "&openid=" + openid;
             return JSONHelper.ParseFromJson<OAuthUser>(GetJson(url));
         }
 

@@ -24,22 +24,26 @@ namespace ElviLio.SViewUser
 
         public string appsecret = "YOUR_WECHAT_APPSECRET";  //微信AppSecret
 
+        private string openUrl = System.Configuration.ConfigurationManager.AppSettings["WeChatOpenUrl"] ?? "https://open.weixin.qq.com/";
+
+        private string apiUrl = System.Configuration.ConfigurationManager.AppSettings["WeChatApiUrl"] ?? "https://api.weixin.qq.com/";
+
          //下面方法主要写调用微信接口，获取微信的openid，跟使用微信登录账户绑定
 
        
         protected OAuth_Token Get_token(string Code)
         {//获取access_token   
-            string url = "https://api.weixin.qq.com/sns/oauth2/access_token?appid=" + appid + "&secret=" + appsecret + "&code=" + Code + "&grant_type=authorization_code";
+            string url = apiUrl + "sns/oauth2/access_token?appid=" + appid + "&secret=" + appsecret + "&code=" + Code + "&grant_type=authorization_code";
             return JSONHelper.ParseFromJson<OAuth_Token>(GetJson(url));
         }
         protected OAuth_Token refresh_token(string REFRESH_TOKEN)
         {//刷新access_token   
-            string url = "https://api.weixin.qq.com/sns/oauth2/refresh_token?appid=" + appid + "&grant_type=refresh_token&refresh_token=" + REFRESH_TOKEN;
+            string url = apiUrl + "sns/oauth2/refresh_token?appid=" + appid + "&grant_type=refresh_token&refresh_token=" + REFRESH_TOKEN;
             return JSONHelper.ParseFromJson<OAuth_Token>(GetJson(url));
         }
         protected OAuthUser Get_UserInfo(string REFRESH_TOKEN, string OPENID)
         {//拉取用户信息
-            string url = "https://api.weixin.qq.com/sns/userinfo?access_token=" + REFRESH_TOKEN + "&openid=" + OPENID;
+            string url = apiUrl + "sns/userinfo?access_token=" + REFRESH_TOKEN + "&openid=" + OPENID;
             return JSONHelper.ParseFromJson<OAuthUser>(GetJson(url));
         }
         protected string GetJson(string url)
@@ -175,7 +179,7 @@ namespace ElviLio.SViewUser
             InitializeComponent();
             WeChatWebBrowser.Navigate(new
 
-Uri("https://open.weixin.qq.com/connect/qrconnect?appid=YOUR_WECHAT_APPID&redirect_uri=http%3A%2F%2Flogin.example%2Fwechat%2Fcallback&response_type=code&scope=snsapi_login&state=123456#wechat_redirect"));
+Uri(openUrl + "connect/qrconnect?appid=YOUR_WECHAT_APPID&redirect_uri=http%3A%2F%2Flogin.example%2Fwechat%2Fcallback&response_type=code&scope=snsapi_login&state=123456#wechat_redirect"));
         }
 
         private void TitleBar_MouseDown(object sender, MouseButtonEventArgs e)

@@ -39,7 +39,7 @@ namespace UserService
         public Dictionary<string, Share> shares = new Dictionary<string, Share>();
     }
 
-    public static class Program
+    public static partial class Program
     {
         private static readonly byte[] BlankImage = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAAAAAA6fptVAAAACklEQVR4nGP4DwABAQEAsTj2FAAAAABJRU5ErkJggg==");
         private static readonly Random random = new Random();
@@ -84,6 +84,10 @@ namespace UserService
             string path = context.Request.Url.AbsolutePath.Trim('/');
             NameValueCollection query = context.Request.QueryString;
             Console.WriteLine(context.Request.HttpMethod + " " + path);
+            if (HandleSignIn(context, path, query))
+            {
+                return;
+            }
             if (path == "userspace/files/upload")
             {
                 Reply(context, Upload(UserOf(query["online_id"]), query, context.Request));
