@@ -18,7 +18,7 @@ namespace ElviLio.SViewUser
     public partial class CloudModelLibraryForm : Window
     {
         private string cloudUrl = System.Configuration.ConfigurationManager.AppSettings["CloudModelListUrl"] ?? "http://cloud.example/ASView/getSvlList.jsp";
-        private string valdedexSViewWebUrl = System.Configuration.ConfigurationManager.AppSettings["CloudModelWebUrl"] ?? "http://portal.example/Home/Sview/index";
+        private string valdedexSViewWebUrl = System.Configuration.ConfigurationManager.AppSettings["CloudModelWebUrl"] ?? "https://portal.example/Home/Sview/index";
         public string savePath = UserUtility.DownloadDirectory;
 
         public delegate void OpenFileHandler(String[] fileNames);
