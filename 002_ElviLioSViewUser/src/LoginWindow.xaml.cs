@@ -50,16 +50,15 @@ namespace ElviLio.SViewUser
 
             if (isPhone)
             {
-                // The fields are joined into a form-encoded body exactly as typed.
-                postString = string.Format("type=phonePass&phone={0}&password={1}&device_type=PC&device_id={2}", textUserString, textPasswordString, deviceid);
+                postString = string.Format("type=phonePass&phone={0}&password={1}&device_type=PC&device_id={2}", textUserString, Uri.EscapeDataString(textPasswordString), deviceid);
             }
             else if (isEmail)
             {
-                postString = string.Format("type=email&email={0}&password={1}&device_type=PC&device_id={2}", textUserString, textPasswordString, deviceid);
+                postString = string.Format("type=email&email={0}&password={1}&device_type=PC&device_id={2}", Uri.EscapeDataString(textUserString), Uri.EscapeDataString(textPasswordString), deviceid);
             }
             else
             {
-                postString = string.Format("type=namePass&user_name={0}&password={1}&device_type=PC&device_id={2}", textUserString, textPasswordString, deviceid);
+                postString = string.Format("type=namePass&user_name={0}&password={1}&device_type=PC&device_id={2}", Uri.EscapeDataString(textUserString), Uri.EscapeDataString(textPasswordString), deviceid);
             }
             string http_path = UserUtility.GetServicePath() + "user/login";
             string strResult = PostData.HttpPost(http_path, postString);

@@ -82,7 +82,7 @@ namespace ElviLio.SViewUser
                 return;
             }
 
-            string requestBody = string.Format("type=phone&usertype=1&phone={0}&verify_code={1}&password={2}", phone, validateCode,password);
+            string requestBody = string.Format("type=phone&usertype=1&phone={0}&verify_code={1}&password={2}", phone, Uri.EscapeDataString(validateCode), Uri.EscapeDataString(password));
             string sResult = PostData.HttpPost(UserUtility.GetServicePath() + "user/reg", requestBody);
 
             if (string.IsNullOrEmpty(sResult))
@@ -127,7 +127,7 @@ namespace ElviLio.SViewUser
                 return;
             }
 
-            string requestBody = string.Format("type=email&usertype=1&email={0}&verify_code={1}&password={2}", email, validateCode,password);
+            string requestBody = string.Format("type=email&usertype=1&email={0}&verify_code={1}&password={2}", Uri.EscapeDataString(email), Uri.EscapeDataString(validateCode), Uri.EscapeDataString(password));
             string sResult = PostData.HttpPost(UserUtility.GetServicePath() + "user/reg", requestBody);
 
             if (string.IsNullOrEmpty(sResult))
@@ -194,7 +194,7 @@ namespace ElviLio.SViewUser
 
             if (CheckMail(email))
             {
-                string requestBody = string.Format("type=verifyCode&phone={0}", email);
+                string requestBody = string.Format("type=verifyCode&email={0}", Uri.EscapeDataString(email));
                 string sResult = PostData.HttpPost(UserUtility.GetServicePath() + "user/reqvcode", requestBody);
                 if (string.IsNullOrEmpty(sResult))
                 {

@@ -98,7 +98,7 @@ namespace UserService
             switch (path)
             {
                 case "user/reqvcode":
-                    Reply(context, RequestCode(form["phone"]));
+                    Reply(context, RequestCode(form["phone"] ?? form["email"]));
                     return;
                 case "user/reg":
                     Reply(context, Register(form));
