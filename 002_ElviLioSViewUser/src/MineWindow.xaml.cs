@@ -85,16 +85,16 @@ namespace ElviLio.SViewUser
         }
 
         /// <summary>
-        /// The avatar and the name label share this handler. When signed out it opens login without
-        /// blocking and only hides this window. When signed in it closes the window.
+        /// The avatar and the name label share this handler. When signed out it hides this window
+        /// and opens login as a dialog. When signed in it closes the window.
         /// </summary>
         private void imageMyHead_MouseDown(object sender, MouseButtonEventArgs e)
         {
             if (string.IsNullOrEmpty(LoginUserGlobal.OnlineId))
             {
                 LoginWindow loginForm = new LoginWindow();
-                loginForm.Show();
                 this.Hide();
+                loginForm.ShowDialog();
             }
             else
             {
@@ -107,7 +107,7 @@ namespace ElviLio.SViewUser
             if (string.IsNullOrEmpty(LoginUserGlobal.OnlineId))
             {
                 LoginWindow loginForm = new LoginWindow();
-                loginForm.Show();
+                loginForm.ShowDialog();
                 this.Close();
             }
             else
