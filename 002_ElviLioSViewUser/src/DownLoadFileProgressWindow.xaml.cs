@@ -49,8 +49,7 @@ namespace ElviLio.SViewUser
 
             string url = spaceFileModel.file;
 
-            string sub = url.Substring(url.LastIndexOf("/"));
-            string extension = sub.Substring(sub.LastIndexOf("."));
+            string extension = Path.GetExtension(new Uri(url).AbsolutePath);
 
             string fileName = Path.GetFileName(string.Format("{0}{1}", spaceFileModel.name, extension));
             string saveModelPath = string.Format("{0}\\{1}", spaceFileModel.saveFilePath, fileName);
@@ -100,12 +99,20 @@ namespace ElviLio.SViewUser
 
         void webClient_DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
-            if (this.progressBar.Value == 100)
+            if (e.Cancelled)
             {
-                this.progressLabel.Content = "下载完成";
-                this.DialogResult = true;
-                this.isDownLoadFinish = true;
+                return;
             }
+            if (e.Error != null)
+            {
+                DeleteFile();
+                MessageBox.Show(e.Error.Message);
+                this.DialogResult = false;
+                return;
+            }
+            this.progressLabel.Content = "下载完成";
+            this.DialogResult = true;
+            this.isDownLoadFinish = true;
         }
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
