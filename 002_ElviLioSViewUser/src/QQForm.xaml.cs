@@ -47,16 +47,18 @@ namespace ElviLio.SViewUser
 
         protected string GetJson(string url)
         {
-            WebClient wc = new WebClient();
-            wc.Encoding = Encoding.UTF8;
-            return wc.DownloadString(url);
+            using (WebClient wc = new WebClient())
+            {
+                wc.Encoding = Encoding.UTF8;
+                return wc.DownloadString(url);
+            }
         }
 
         private void userLogin(OAuth_Token token)
         {
             OAuthUser userEntity = Get_UserInfo(token.access_token, token.openid);
             string deviceId = new Computer().GetMacAddress();
-            string requestBody = string.Format("type=qq&open_id={0}&device_type=PC&device_id={1}&nick_name={2}&sex={3}&image={4}", token.openid, deviceId, userEntity.nickname, userEntity.gender, userEntity.figureurl_qq_1);
+            string requestBody = string.Format("type=qq&open_id={0}&device_type=PC&device_id={1}&nick_name={2}&sex={3}&image={4}", token.openid, deviceId, Uri.EscapeDataString(userEntity.nickname), userEntity.gender, Uri.EscapeDataString(userEntity.figureurl_qq_1));
             string jsonResult = PostData.HttpPost(UserUtility.GetServicePath() + "user/login", requestBody);
             if (string.IsNullOrEmpty(jsonResult))
             {

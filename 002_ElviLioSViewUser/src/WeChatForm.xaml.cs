@@ -48,11 +48,13 @@ namespace ElviLio.SViewUser
         }
         protected string GetJson(string url)
         {
-            WebClient wc = new WebClient();
-            wc.Credentials = CredentialCache.DefaultCredentials;
-            wc.Encoding = Encoding.UTF8;
-            string returntext = wc.DownloadString(url);
-            return returntext;
+            using (WebClient wc = new WebClient())
+            {
+                wc.Credentials = CredentialCache.DefaultCredentials;
+                wc.Encoding = Encoding.UTF8;
+                string returntext = wc.DownloadString(url);
+                return returntext;
+            }
         }
 
         private void userLogin(OAuth_Token weChatModel)
@@ -64,7 +66,7 @@ namespace ElviLio.SViewUser
             string deviceId = computer.GetMacAddress();
 
 
-            string requestBody = string.Format("type=weixin&union_id={0}&device_type=PC&device_id={1}&nick_name={2}&sex={3}&image={4}", userEntity.unionid,deviceId, userEntity.nickname, userEntity.sex, userEntity.headimgurl);
+            string requestBody = string.Format("type=weixin&union_id={0}&device_type=PC&device_id={1}&nick_name={2}&sex={3}&image={4}", userEntity.unionid,deviceId, Uri.EscapeDataString(userEntity.nickname), userEntity.sex, Uri.EscapeDataString(userEntity.headimgurl));
 
             String jsonResult = PostData.HttpPost(UserUtility.GetServicePath() + "user/login", requestBody);
 
@@ -112,20 +114,10 @@ namespace ElviLio.SViewUser
             //处理打开页面绝对地址的情况
             addressList.Add(strEventUrl);
 
-            if (strEventUrl.Contains("code"))
+            string code = e.Uri.Query.TrimStart('?').Split('&')
+                .Where(p => p.StartsWith("code=")).Select(p => p.Substring(5)).FirstOrDefault();
+            if (!string.IsNullOrEmpty(code))
             {
-                string code = "";
-                int start = strEventUrl.IndexOf("=");
-                int end = strEventUrl.IndexOf('&', start);
-                if (end < 0)
-                {
-                    end = strEventUrl.Length - start;
-                }
-                else
-                {
-                    end = end - start;
-                }
-                code = strEventUrl.Substring(start + 1, end - 1);
                 OAuth_Token rtmodel = Get_token(code);
                 if (string.IsNullOrEmpty(rtmodel.access_token) || string.IsNullOrEmpty(rtmodel.openid))
                 {
