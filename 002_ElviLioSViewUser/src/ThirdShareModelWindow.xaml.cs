@@ -24,8 +24,10 @@ namespace ElviLio.SViewUser
         {
             //生成二维码
             QRCodeStr = UserUtility.GetModelDownlaodUrl(modelId);
-            Bitmap bmp = UserUtility.GenQRCodeImg(QRCodeStr, 80);
-            TipImage.Source = BitmapToImageSource(bmp);
+            using (Bitmap bmp = UserUtility.GenQRCodeImg(QRCodeStr, 80))
+            {
+                TipImage.Source = BitmapToImageSource(bmp);
+            }
         }
         private BitmapImage BitmapToImageSource(Bitmap bitmap)
         {
