@@ -1,4 +1,7 @@
+using System.Globalization;
 using System.IO;
+using System.Windows;
+using System.Windows.Controls;
 using SView.Convert.Tasks;
 
 namespace IxneVan
@@ -29,6 +32,21 @@ namespace IxneVan
         public static string GetImgFilePath(ConvertTask task)
         {
             return Path.ChangeExtension(GetSvlFilePath(task), ".png");
+        }
+
+        /// <summary>
+        /// The number in a tolerance box. The box's key filter lets only digits and one period in,
+        /// so the text is read, as the settings editors write it, in the invariant culture. When it
+        /// holds no number (empty, or a lone period) a warning is shown and false is returned.
+        /// </summary>
+        public static bool ReadTolerance(TextBox textBox, out double value)
+        {
+            if (double.TryParse(textBox.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+            {
+                return true;
+            }
+            MessageBox.Show(textBox.FindResource("invalidtolerance").ToString(), textBox.FindResource("warning").ToString(), MessageBoxButton.OK, MessageBoxImage.Warning);
+            return false;
         }
     }
 }
