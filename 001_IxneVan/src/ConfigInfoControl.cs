@@ -7,6 +7,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Shapes;
 using System.IO;
+using System.Globalization;
 
 using SView.Convert.Tasks;
 
@@ -64,8 +65,9 @@ namespace IxneVan
                     MessageBox.Show(str, FindResource("warning").ToString(), MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
             }
-            // Refresh comes before UpdateControlStatus, so the log combo still holds only the two
-            // items declared in XAML at this point.
+            // UpdateControlStatus comes first, so the log combo holds the .svl levels 2 and 3 when
+            // Refresh selects the stored level.
+            UpdateControlStatus();
             this.Refresh();
             this.RefreshSpecial();
 
@@ -78,8 +80,6 @@ namespace IxneVan
             // marked the event handled. XAML also wires the same handler to MouseLeftButtonDown,
             // so one click can reach it on both press and release.
             textBlockProperty.AddHandler(MouseLeftButtonUpEvent, new MouseButtonEventHandler(textBlockProperty_MouseLeftButtonDown), true);
-
-            UpdateControlStatus();
         }
 
         //加载上次的配置文件
@@ -195,24 +195,24 @@ namespace IxneVan
             if (config.LineTolerance != 0)
             {
                 checkBoxLineTolerance.IsChecked = true;
-                textBoxLineTolerance.Text = config.LineTolerance.ToString();
+                textBoxLineTolerance.Text = config.LineTolerance.ToString(CultureInfo.InvariantCulture);
             }
             else
             {
                 checkBoxLineTolerance.IsChecked = false;
                 textBoxLineTolerance.IsEnabled = false;
-                textBoxLineTolerance.Text = config.LineTolerance.ToString();
+                textBoxLineTolerance.Text = config.LineTolerance.ToString(CultureInfo.InvariantCulture);
             }
             if (config.AngleTolerance != 0)
             {
                 checkBoxAngleTolerance.IsChecked = true;
-                textBoxAngleTolerance.Text = config.AngleTolerance.ToString();
+                textBoxAngleTolerance.Text = config.AngleTolerance.ToString(CultureInfo.InvariantCulture);
             }
             else
             {
                 checkBoxAngleTolerance.IsChecked = false;
                 textBoxAngleTolerance.IsEnabled = false;
-                textBoxAngleTolerance.Text = config.AngleTolerance.ToString();
+                textBoxAngleTolerance.Text = config.AngleTolerance.ToString(CultureInfo.InvariantCulture);
             }
 
             // 输出文件类型
@@ -282,6 +282,7 @@ namespace IxneVan
             }
 
             // 设置LOD勾选数
+            checkBoxLOD1.IsChecked = checkBoxLOD2.IsChecked = checkBoxLOD3.IsChecked = checkBoxLOD4.IsChecked = checkBoxLOD5.IsChecked = checkBoxLOD6.IsChecked = false;
             for (int index = 0; index < config.DefaultTolerance.listLevel.Count; ++index)
             {
                 switch (config.DefaultTolerance.listLevel[index])
@@ -323,11 +324,14 @@ namespace IxneVan
         /// <returns>设置成功返回true</returns>
         public bool SaveConvertConfig(string convertConfigPath)
         {
-            // Always true; the result of SaveConfig is not checked before saving.
+            // False, with nothing written, when SaveConfig refuses the values on screen.
             bool bSuccessed = true;
 
             // 设置高级参数
-            SaveConfig();
+            if (SaveConfig() == null)
+            {
+                return false;
+            }
 
             // 配置文件导出
             ConvertConfigUtil.Save(config, convertConfigPath);
@@ -338,7 +342,10 @@ namespace IxneVan
         public string SaveConvertConfig()
         {
             // 设置高级参数
-            SaveConfig();
+            if (SaveConfig() == null)
+            {
+                return null;
+            }
             return ConvertConfigUtil.ToString(config);
         }
 
@@ -400,8 +407,11 @@ namespace IxneVan
                 string selectfileName = sf.FileName;
 
                 // Pulls the UI values into config first so the exported file matches what is on
-                // screen.
-                SaveConfig();
+                // screen; values SaveConfig refuses are not exported.
+                if (SaveConfig() == null)
+                {
+                    return;
+                }
                 ConvertConfigUtil.Save(config, selectfileName);
                 string str = FindResource("savesuccess").ToString();
                 MessageBox.Show(str, FindResource("prompt").ToString(), MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -434,9 +444,14 @@ namespace IxneVan
             // Records which format this panel was opened for, ".svl" or ".svlx".
             config.OutputFormat = OutputFormat;//根据选择的参数转换成对应的.svlx/.svl
             // 线性公差、角度公差
+            double tolerance;
             if (System.Convert.ToBoolean(checkBoxLineTolerance.IsChecked))
             {
-                config.LineTolerance = System.Convert.ToDouble(textBoxLineTolerance.Text);
+                if (!Util.ReadTolerance(textBoxLineTolerance, out tolerance))
+                {
+                    return null;
+                }
+                config.LineTolerance = tolerance;
             }
             else
             {
@@ -445,7 +460,11 @@ namespace IxneVan
             }
             if (System.Convert.ToBoolean(checkBoxAngleTolerance.IsChecked))
             {
-                config.AngleTolerance = System.Convert.ToDouble(textBoxAngleTolerance.Text);
+                if (!Util.ReadTolerance(textBoxAngleTolerance, out tolerance))
+                {
+                    return null;
+                }
+                config.AngleTolerance = tolerance;
             }
             else
             {
@@ -750,7 +769,7 @@ namespace IxneVan
             }
             // Line tolerance is linear in the slider: slider 10 gives 0.500, slider 0 gives 10.000
             // and slider 5 gives 5.250.
-            textBoxLineTolerance.Text = (0.5 + 9.5 * (10-slider.Value)/10).ToString("F3");
+            textBoxLineTolerance.Text = (0.5 + 9.5 * (10-slider.Value)/10).ToString("F3", CultureInfo.InvariantCulture);
             textBoxAngleTolerance.Text = ang.ToString("F0");
             // Moving the slider always turns both explicit tolerances on. Refresh depends on this
             // and resets them afterwards.
@@ -879,7 +898,6 @@ namespace IxneVan
             if (tabControl.SelectedIndex == 1 && tabControlSenior.SelectedIndex == 1)
             {
                 int num = 1;
-                int j = 0;
                 if (System.Convert.ToBoolean(checkBoxCustomLOD.IsChecked))
                 {
                     num = config.DefaultTolerance.listLevel.Count;
@@ -887,6 +905,7 @@ namespace IxneVan
                 for (int i = 0; i < listViewSpecialTol.Items.Count; i++)
                 {
                     LODToleranceConfigWin win = listViewSpecialTol.Items[i] as LODToleranceConfigWin;
+                    int j = 0;
                     if (win.Level1)
                     {
                         j++;
