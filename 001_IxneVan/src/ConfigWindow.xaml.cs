@@ -3,6 +3,7 @@ using SView.Convert.Tasks;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
@@ -113,6 +114,8 @@ namespace IxneVan
                 }
             }
 
+            // The log combo gets the .svl levels 2 and 3 before refresh selects the stored level.
+            updateControlStatus();
             refresh();
             refreshSpecial();
 
@@ -132,7 +135,6 @@ namespace IxneVan
             Hyperlink hylink1 = new Hyperlink(new Run(FindResource("resetdefault").ToString()));//"恢复默认");
             textBlockReset.Inlines.Add(hylink1);
             textBlockReset.AddHandler(TextBlock.MouseLeftButtonUpEvent, new MouseButtonEventHandler(textBlockReset_MouseLeftButtonDown), true);
-            updateControlStatus();
         }
 
         /// <summary>
@@ -252,9 +254,14 @@ namespace IxneVan
             config.OutputFormat = OutputFormat;
 
             // An unticked custom tolerance is stored as 0. refresh reads 0 back as "unticked".
+            double tolerance;
             if (Convert.ToBoolean(this.checkBoxLineTolerance.IsChecked))
             {
-                config.LineTolerance = Convert.ToDouble(this.textBoxLineTolerance.Text);
+                if (!Util.ReadTolerance(this.textBoxLineTolerance, out tolerance))
+                {
+                    return false;
+                }
+                config.LineTolerance = tolerance;
             }
             else
             {
@@ -263,7 +270,11 @@ namespace IxneVan
 
             if (Convert.ToBoolean(this.checkBoxAngleTolerance.IsChecked))
             {
-                config.AngleTolerance = Convert.ToDouble(this.textBoxAngleTolerance.Text);
+                if (!Util.ReadTolerance(this.textBoxAngleTolerance, out tolerance))
+                {
+                    return false;
+                }
+                config.AngleTolerance = tolerance;
             }
             else
             {
@@ -428,11 +439,9 @@ namespace IxneVan
                 ConvertConfig TmpConfig = new ConvertConfig();
                 TmpConfig.ID = "";
                 TmpConfig = ConvertConfigUtil.Load(TmpConfig, SourceConfig);
-                // The reloaded settings replace config, but they keep the current ID so that OK
-                // still saves to the same destination.
-                ConvertConfig BackupConfig = config;
-                config = TmpConfig;
-                config.ID = BackupConfig.ID;
+                // The reloaded settings are copied into config, which keeps its ID, so OK still
+                // saves to the same destination and a caller's temporary config gets them.
+                ConvertConfigUtil.LoadFromString(config, ConvertConfigUtil.ToString(TmpConfig));
             }
             else
             {
@@ -520,26 +529,26 @@ namespace IxneVan
             if (config.LineTolerance != 0)
             {
                 this.checkBoxLineTolerance.IsChecked = true;
-                this.textBoxLineTolerance.Text = config.LineTolerance.ToString();
+                this.textBoxLineTolerance.Text = config.LineTolerance.ToString(CultureInfo.InvariantCulture);
 
             }
             else
             {
                 this.checkBoxLineTolerance.IsChecked = false;
                 this.textBoxLineTolerance.IsEnabled = false;
-                this.textBoxLineTolerance.Text = config.LineTolerance.ToString();
+                this.textBoxLineTolerance.Text = config.LineTolerance.ToString(CultureInfo.InvariantCulture);
             }
 
             if (config.AngleTolerance != 0)
             {
                 this.checkBoxAngleTolerance.IsChecked = true;
-                this.textBoxAngleTolerance.Text = config.AngleTolerance.ToString();
+                this.textBoxAngleTolerance.Text = config.AngleTolerance.ToString(CultureInfo.InvariantCulture);
             }
             else
             {
                 this.checkBoxAngleTolerance.IsChecked = false;
                 this.textBoxAngleTolerance.IsEnabled = false;
-                this.textBoxAngleTolerance.Text = config.AngleTolerance.ToString();
+                this.textBoxAngleTolerance.Text = config.AngleTolerance.ToString(CultureInfo.InvariantCulture);
             }
             switch (config.OutputMode)
             {
@@ -603,6 +612,7 @@ namespace IxneVan
 
             int Level;
             // Only boxes for listed levels are ticked here. Values outside 1 to 6 are ignored.
+            checkBoxLOD1.IsChecked = checkBoxLOD2.IsChecked = checkBoxLOD3.IsChecked = checkBoxLOD4.IsChecked = checkBoxLOD5.IsChecked = checkBoxLOD6.IsChecked = false;
             for (int i = 0; i < config.DefaultTolerance.listLevel.Count; i++)
             {
                 Level = config.DefaultTolerance.listLevel[i];
@@ -780,7 +790,7 @@ namespace IxneVan
             }
             // Chord tolerance runs from 0.5 at Value 10 to 10.0 at Value 0. For example, Value 5
             // gives 0.5 + 9.5 * 0.5 = 5.250.
-            this.textBoxLineTolerance.Text = (0.5 + (10 - 0.5) * (10 - slider.Value) / 10).ToString("F3");
+            this.textBoxLineTolerance.Text = (0.5 + (10 - 0.5) * (10 - slider.Value) / 10).ToString("F3", CultureInfo.InvariantCulture);
             this.textBoxAngleTolerance.Text = temAngle.ToString("F0");
             // Moving the slider always turns both custom tolerances on, so SaveConfig reads the
             // text boxes instead of writing 0.
@@ -836,7 +846,10 @@ namespace IxneVan
 
             if (result == true)
             {
-                SaveConfig();
+                if (!SaveConfig())
+                {
+                    return;
+                }
                 ConvertConfigUtil.Save(config, Path);
                 MessageBox.Show(FindResource("savesuccess").ToString(), FindResource("prompt").ToString(), MessageBoxButton.OK, MessageBoxImage.Information);//保存成功-提示
             }
@@ -1081,7 +1094,6 @@ namespace IxneVan
             if ((this.tabControl.SelectedIndex == 1) && (this.tabControlSenior.SelectedIndex == 1))
             {
                 int LODCount = 1;
-                int Count = 0;
                 //自选LOD
                 if (Convert.ToBoolean(this.checkBoxCustomLOD.IsChecked))
                 {
@@ -1090,6 +1102,7 @@ namespace IxneVan
                 for (int i = 0; i < this.listViewSpecialTol.Items.Count; i++)
                 {
                     LODToleranceConfigWin lod = this.listViewSpecialTol.Items[i] as LODToleranceConfigWin;
+                    int Count = 0;
                     if (lod.Level1 == true)
                     {
                         Count++;
