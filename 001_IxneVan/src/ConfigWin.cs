@@ -145,24 +145,30 @@ namespace IxneVan
         /// <param name="e"></param>
         private void buttonOK_Click(object sender, RoutedEventArgs e)
         {
-            // SaveConfig is called on both tabs. When both return non-null, the dialog stays open:
-            // it switches to the first tab and selects each tree's Special node.
-            if (!(config_svl.SaveConfig() == null || config_svlx.SaveConfig() == null))
+            // SaveConfig is called on each tab there is. When one returns null, the dialog stays
+            // open: it switches to the first tab and selects each tree's Special node.
+            if ((config_svl != null && config_svl.SaveConfig() == null) || (config_svlx != null && config_svlx.SaveConfig() == null))
             {
                 tabControl.SelectedIndex = 0;
-                config_svl.itemGeneral.IsSelected = false;
-                config_svl.itemGeneral.IsExpanded = false;
-                config_svl.itemSpecial.IsSelected = true;
-                config_svl.itemFile.IsSelected = false;
-                config_svl.itemLOD.IsSelected = false;
-                config_svl.itemLog.IsSelected = false;
+                if (config_svl != null)
+                {
+                    config_svl.itemGeneral.IsSelected = false;
+                    config_svl.itemGeneral.IsExpanded = false;
+                    config_svl.itemSpecial.IsSelected = true;
+                    config_svl.itemFile.IsSelected = false;
+                    config_svl.itemLOD.IsSelected = false;
+                    config_svl.itemLog.IsSelected = false;
+                }
 
-                config_svlx.itemGeneral.IsSelected = false;
-                config_svlx.itemGeneral.IsExpanded = false;
-                config_svlx.itemSpecial.IsSelected = true;
-                config_svlx.itemFile.IsSelected = false;
-                config_svlx.itemLOD.IsSelected = false;
-                config_svlx.itemLog.IsSelected = false;
+                if (config_svlx != null)
+                {
+                    config_svlx.itemGeneral.IsSelected = false;
+                    config_svlx.itemGeneral.IsExpanded = false;
+                    config_svlx.itemSpecial.IsSelected = true;
+                    config_svlx.itemFile.IsSelected = false;
+                    config_svlx.itemLOD.IsSelected = false;
+                    config_svlx.itemLog.IsSelected = false;
+                }
 
                 return;
             }
@@ -197,10 +203,16 @@ namespace IxneVan
         {
             if (MessageBox.Show(this.FindResource("setdefaultsure").ToString(), this.FindResource("prompt").ToString(), MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.OK)
             {
-                config_svl.Refresh();
-                config_svlx.Refresh();
-                config_svl.RefreshSpecial();
-                config_svlx.RefreshSpecial();
+                if (config_svl != null)
+                {
+                    config_svl.Refresh();
+                    config_svl.RefreshSpecial();
+                }
+                if (config_svlx != null)
+                {
+                    config_svlx.Refresh();
+                    config_svlx.RefreshSpecial();
+                }
             }
         }
 
@@ -325,13 +337,18 @@ namespace IxneVan
             {
                 config.ID = id;
 
-                // Both tab controls are refreshed so they show the imported values, including the
-                // Special section.
-                config_svl.Refresh();
-                config_svlx.Refresh();
-
-				 config_svl.RefreshSpecial();
-                config_svlx.RefreshSpecial();
+                // Each tab control there is is refreshed so it shows the imported values, including
+                // the Special section.
+                if (config_svl != null)
+                {
+                    config_svl.Refresh();
+                    config_svl.RefreshSpecial();
+                }
+                if (config_svlx != null)
+                {
+                    config_svlx.Refresh();
+                    config_svlx.RefreshSpecial();
+                }
                 MessageBox.Show(this.FindResource("importsuccess").ToString(), this.FindResource("prompt").ToString(), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
             }
             else
@@ -375,9 +392,13 @@ namespace IxneVan
 
                 if (result == true)
                 {
-                    // Overwrites the shared config with this tab's values. After exporting both
-                    // formats, config holds the svlx values.
-                    config = config_svl.SaveConfig();
+                    // Overwrites the shared config, which this tab edits, with the tab's values. After
+                    // exporting both formats, config holds the svlx values. Refused values are not
+                    // exported.
+                    if (config_svl.SaveConfig() == null)
+                    {
+                        return;
+                    }
                     Convert.Tasks.ConvertConfigUtil.Save(config, exportText);
                     MessageBox.Show(this.FindResource("savesuccess").ToString(), this.FindResource("prompt").ToString(), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
                 }
@@ -398,7 +419,10 @@ namespace IxneVan
 
                 if (result == true)
                 {
-                    config = config_svlx.SaveConfig();
+                    if (config_svlx.SaveConfig() == null)
+                    {
+                        return;
+                    }
                     Convert.Tasks.ConvertConfigUtil.Save(config, exportText);
                     MessageBox.Show(this.FindResource("savesuccess").ToString(), this.FindResource("prompt").ToString(), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
                 }
