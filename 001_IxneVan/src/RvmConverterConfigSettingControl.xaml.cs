@@ -2,6 +2,7 @@ using Newtonsoft.Json.Linq;
 using SView.Convert.Tasks;
 using System;
 using System.IO;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Linq;
@@ -71,25 +72,25 @@ namespace IxneVan
             if (config.LineTolerance != 0)
             {
                 checkBoxLineTolerance.IsChecked = true;
-                textBoxLineTolerance.Text = config.LineTolerance.ToString();
+                textBoxLineTolerance.Text = config.LineTolerance.ToString(CultureInfo.InvariantCulture);
             }
             else
             {
                 checkBoxLineTolerance.IsChecked = false;
                 textBoxLineTolerance.IsEnabled = false;
-                textBoxLineTolerance.Text = config.LineTolerance.ToString();
+                textBoxLineTolerance.Text = config.LineTolerance.ToString(CultureInfo.InvariantCulture);
             }
 
             if (config.AngleTolerance != 0)
             {
                 checkBoxAngleTolerance.IsChecked = true;
-                textBoxAngleTolerance.Text = config.AngleTolerance.ToString();
+                textBoxAngleTolerance.Text = config.AngleTolerance.ToString(CultureInfo.InvariantCulture);
             }
             else
             {
                 checkBoxAngleTolerance.IsChecked = false;
                 textBoxAngleTolerance.IsEnabled = false;
-                textBoxAngleTolerance.Text = config.AngleTolerance.ToString();
+                textBoxAngleTolerance.Text = config.AngleTolerance.ToString(CultureInfo.InvariantCulture);
             }
 
             //LOD设置
@@ -126,11 +127,11 @@ namespace IxneVan
             }
 
             //CustomLOD选中
+            checkBoxLOD1.IsChecked = checkBoxLOD2.IsChecked = checkBoxLOD3.IsChecked = checkBoxLOD4.IsChecked = checkBoxLOD5.IsChecked = checkBoxLOD6.IsChecked = false;
             for (int i = 0; i < config.DefaultTolerance.listLevel.Count; i++)
             {
-                // Only levels 1..6 have a checkbox, and other values are ignored. This only ever
-                // ticks boxes and never clears them, so after an import a box ticked earlier stays
-                // ticked.
+                // Only levels 1..6 have a checkbox, and other values are ignored. The boxes are
+                // cleared above, so after an import only the file's levels are ticked.
                 switch (config.DefaultTolerance.listLevel[i])
                 {
                     case 1:
@@ -175,9 +176,9 @@ namespace IxneVan
             }
             string filePath = open.FileName;
 
-            // config is reassigned before the status is checked. On failure it holds whatever the
-            // loader returned, while the controls still show the previous values.
-            config = ConvertConfigUtil.LoadRvmConverterConfig(filePath);
+            // config is replaced only when the file loads, so a failed import keeps the settings
+            // the controls show.
+            RvmConverterConfig loadedConfig = ConvertConfigUtil.LoadRvmConverterConfig(filePath);
 
             if (ConvertConfigUtil.loadStatus != 0)
             {
@@ -190,6 +191,7 @@ namespace IxneVan
                 System.Windows.MessageBox.Show(this.FindResource("importfail").ToString(), this.FindResource("prompt").ToString(), MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
+            config = loadedConfig;
             InitControl();
             System.Windows.MessageBox.Show(this.FindResource("importsuccess").ToString(), this.FindResource("prompt").ToString(), MessageBoxButton.OK, MessageBoxImage.Information);
             return;
@@ -212,42 +214,56 @@ namespace IxneVan
             if (result == true)
             {
                 // Copies the control values into config first, so the exported file matches what
-                // is on screen and not the last loaded state.
-                SaveConfig();
+                // is on screen and not the last loaded state; refused values are not exported.
+                if (!SaveConfig())
+                {
+                    return;
+                }
 
                 ConvertConfigUtil.Save(config, strPath);
                 System.Windows.MessageBox.Show(this.FindResource("savesuccess").ToString(), this.FindResource("prompt").ToString(), MessageBoxButton.OK, MessageBoxImage.Information);
             }
         }
         /// <summary>
-        /// Always returns true.
+        /// False, with nothing saved, when a tolerance box holds no number.
         /// </summary>
         public bool SaveConvertConfig(string convertConfigPath)
         {
             //true:保存用户设置配置 false：保存默认配置
             bool bflag = true;
 
-            SaveConfig();
+            if (!SaveConfig())
+            {
+                return false;
+            }
 
             ConvertConfigUtil.Save(config, convertConfigPath);
             return bflag;
         }
         public string SaveConvertConfig()
         {
-            SaveConfig();
+            if (!SaveConfig())
+            {
+                return null;
+            }
             return ConvertConfigUtil.ToString(config);
         }
 
         /// <summary>
         /// Writes the UI state into config. An unticked tolerance is stored as 0, which InitControl
-        /// reads back as off.
+        /// reads back as off. False when a ticked tolerance box holds no number.
         /// </summary>
-        private void SaveConfig()
+        private bool SaveConfig()
         {
             //精度设置
+            double tolerance;
             if (System.Convert.ToBoolean(checkBoxLineTolerance.IsChecked))
             {
-                config.LineTolerance = System.Convert.ToDouble(textBoxLineTolerance.Text);
+                if (!Util.ReadTolerance(textBoxLineTolerance, out tolerance))
+                {
+                    return false;
+                }
+                config.LineTolerance = tolerance;
             }
             else
             {
@@ -255,7 +271,11 @@ namespace IxneVan
             }
             if (System.Convert.ToBoolean(checkBoxAngleTolerance.IsChecked))
             {
-                config.AngleTolerance = System.Convert.ToDouble(textBoxAngleTolerance.Text);
+                if (!Util.ReadTolerance(textBoxAngleTolerance, out tolerance))
+                {
+                    return false;
+                }
+                config.AngleTolerance = tolerance;
             }
             else
             {
@@ -292,6 +312,7 @@ namespace IxneVan
             {
                 config.DefaultTolerance.listLevel.Add(6);
             }
+            return true;
         }
 
         /// <summary>
@@ -460,7 +481,7 @@ namespace IxneVan
                     }
                 }
             }
-            this.textBoxLineTolerance.Text = (((10 - slider.Value) / 10) * (10 - 0.5) + 0.5).ToString("F3");
+            this.textBoxLineTolerance.Text = (((10 - slider.Value) / 10) * (10 - 0.5) + 0.5).ToString("F3", CultureInfo.InvariantCulture);
             this.textBoxAngleTolerance.Text = (dValue).ToString("F0");
             // Moving the slider always turns both tolerances back on, even if the user had
             // unticked them.

@@ -115,9 +115,8 @@ namespace IxneVan
             return tolShow;
         }
         /// <summary>
-        /// Writes the grid rows back over the matching entries. Each later if tests the Level of
-        /// the element just written, which comes from SetToleranceLevel and not from the original
-        /// entry.
+        /// Writes the grid rows back over the matching entries. The element written keeps the
+        /// entry's Level, so the later ifs do not match it again.
         /// </summary>
         private void SetToleranceList()
         {
@@ -125,43 +124,41 @@ namespace IxneVan
             {
                 if (listToleranceLevel[i].Level == 1)
                 {
-                    listToleranceLevel[i] = SetToleranceLevel(this.FindResource("lod1").ToString());
+                    listToleranceLevel[i] = SetToleranceLevel(this.FindResource("lod1").ToString(), 1);
                 }
                 if (listToleranceLevel[i].Level == 2)
                 {
-                    listToleranceLevel[i] = SetToleranceLevel(this.FindResource("lod2").ToString());
+                    listToleranceLevel[i] = SetToleranceLevel(this.FindResource("lod2").ToString(), 2);
                 }
                 if (listToleranceLevel[i].Level == 3)
                 {
-                    listToleranceLevel[i] = SetToleranceLevel(this.FindResource("lod3").ToString());
+                    listToleranceLevel[i] = SetToleranceLevel(this.FindResource("lod3").ToString(), 3);
                 }
                 if (listToleranceLevel[i].Level == 4)
                 {
-                    listToleranceLevel[i] = SetToleranceLevel(this.FindResource("lod4").ToString());
+                    listToleranceLevel[i] = SetToleranceLevel(this.FindResource("lod4").ToString(), 4);
                 }
                 if (listToleranceLevel[i].Level == 5)
                 {
-                    listToleranceLevel[i] = SetToleranceLevel(this.FindResource("lod5").ToString());
+                    listToleranceLevel[i] = SetToleranceLevel(this.FindResource("lod5").ToString(), 5);
                 }
                 if (listToleranceLevel[i].Level == 6)
                 {
-                    listToleranceLevel[i] = SetToleranceLevel(this.FindResource("lod6").ToString());
+                    listToleranceLevel[i] = SetToleranceLevel(this.FindResource("lod6").ToString(), 6);
                 }
             }
         }
         /// <summary>
-        /// Returns null when no row carries that label.
+        /// The row with that label as an entry of the given level; null when no row carries that
+        /// label.
         /// </summary>
-        private RvmToleranceConfig SetToleranceLevel(string strLODlevel)
+        private RvmToleranceConfig SetToleranceLevel(string strLODlevel, int level)
         {
             for (int i = 0; i < listToleranceShow.Count; i++)
             {
                 if (listToleranceShow[i].LODLevel == strLODlevel)
                 {
-                    // The new Level is the row position plus 1, not the entry's original Level.
-                    // For example, if only levels 2 and 5 exist, their rows are 0 and 1 and they
-                    // come back as Level 1 and 2.
-                    RvmToleranceConfig tolConfig = new RvmToleranceConfig(i + 1)
+                    RvmToleranceConfig tolConfig = new RvmToleranceConfig(level)
                     {
                         TolEntity = { LinerTor = listToleranceShow[i].EntityLine, AngleTor = listToleranceShow[i].EntityAngle },
                         TolPyramid = { LinerTor = listToleranceShow[i].PyramidLine, AngleTor = listToleranceShow[i].PyramidAngle },
