@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -65,12 +66,12 @@ namespace IxneVan
             checkBoxLog.IsChecked = Convert.ToBoolean(config.WRITE_LOG_FILE);
             //精度控制
             checkBoxLineTolerance.IsChecked = !Convert.ToBoolean(config.tessellationConfig.LINEAR_DIS);
-            textBoxLineTolerance.Text = config.tessellationConfig.LINEAR_TOL.ToString();
+            textBoxLineTolerance.Text = config.tessellationConfig.LINEAR_TOL.ToString(CultureInfo.InvariantCulture);
             checkBoxAngleTolerance.IsChecked = !Convert.ToBoolean(config.tessellationConfig.ANGULAR_DIS);
             // ANGULAR_TOL is stored in radians and shown in degrees. 0.0174532 is about pi/180, so
             // 0.5236 rad shows as about 30.0. The same constant multiplies on save, so changing it
             // in one place breaks the round trip.
-            textBoxAngleTolerance.Text = (config.tessellationConfig.ANGULAR_TOL / 0.0174532).ToString();
+            textBoxAngleTolerance.Text = (config.tessellationConfig.ANGULAR_TOL / 0.0174532).ToString(CultureInfo.InvariantCulture);
 
             //模型处理
             checkBodyToNurbs.IsChecked = Convert.ToBoolean(config.BODY_TO_NURBS);
@@ -226,7 +227,7 @@ namespace IxneVan
             }
             // 获取选择的文件路径
             string path = openFileDialog.FileName;
-            config = ConvertConfigUtil.Load(path);
+            CadExchangerConvertConfig loadedConfig = ConvertConfigUtil.Load(path);
             if (ConvertConfigUtil.loadStatus != 0)
             {
                 if (ConvertConfigUtil.loadStatus == -1)
@@ -239,6 +240,7 @@ namespace IxneVan
             }
             // The controls and tree visibility are rebuilt from the newly loaded config, so the
             // screen matches the file.
+            config = loadedConfig;
             InitControl();
             UpdateControlStatus();
             MessageBox.Show(this.FindResource("importsuccess").ToString(), this.FindResource("prompt").ToString(), MessageBoxButton.OK, MessageBoxImage.Information);
@@ -257,8 +259,11 @@ namespace IxneVan
             if (result == true)
             {
                 // SaveConfig copies the current control values into config first; without it, the
-                // export would write the values as last loaded.
-                SaveConfig();
+                // export would write the values as last loaded. Refused values are not exported.
+                if (!SaveConfig())
+                {
+                    return;
+                }
                 ConvertConfigUtil.Save(config, filepath);
                 MessageBox.Show(this.FindResource("savesuccess").ToString(), this.FindResource("prompt").ToString(), MessageBoxButton.OK, MessageBoxImage.Information);
             }
@@ -272,10 +277,13 @@ namespace IxneVan
         /// <returns></returns>
         public Boolean SaveConvertConfig(string convertConfigPath)
         {
-            // This always returns true; a failure inside Save surfaces as an exception, not as
-            // false.
+            // False, with nothing saved, when a tolerance box holds no number; a failure inside
+            // Save surfaces as an exception.
             bool bRet = true;
-            SaveConfig();
+            if (!SaveConfig())
+            {
+                return false;
+            }
             ConvertConfigUtil.Save(config, convertConfigPath);
             return bRet;
         }
@@ -287,15 +295,19 @@ namespace IxneVan
         public string SaveConvertConfig()
         {
             //保存数据
-            SaveConfig();     
+            if (!SaveConfig())
+            {
+                return null;
+            }
             return ConvertConfigUtil.ToString(config);
         }
 
         /// <summary>
         /// This must mirror InitControl field by field, with the same inversions, offsets and unit
-        /// conversions, or a load followed by a save changes values.
+        /// conversions, or a load followed by a save changes values. False when a tolerance box
+        /// holds no number.
         /// </summary>
-        private void SaveConfig()
+        private bool SaveConfig()
         {
             //通用选项
             config.FILAIRE = Convert.ToInt16(!checkBoxBoundaryLine.IsChecked);
@@ -311,11 +323,20 @@ namespace IxneVan
             config.WRITE_LOG_FILE = Convert.ToInt16(checkBoxLog.IsChecked);
             //精度控制
             config.tessellationConfig.LINEAR_DIS = Convert.ToInt16(!checkBoxLineTolerance.IsChecked);
-            config.tessellationConfig.LINEAR_TOL = Double.Parse(textBoxLineTolerance.Text);
+            double tolerance;
+            if (!Util.ReadTolerance(textBoxLineTolerance, out tolerance))
+            {
+                return false;
+            }
+            config.tessellationConfig.LINEAR_TOL = tolerance;
             config.tessellationConfig.ANGULAR_DIS = Convert.ToInt16(!checkBoxAngleTolerance.IsChecked);
             // The text box holds degrees and this converts back to radians: 30 * 0.0174532 =
-            // 0.523596. Double.Parse throws on an empty text box.
-            config.tessellationConfig.ANGULAR_TOL = Double.Parse(textBoxAngleTolerance.Text) * 0.0174532;
+            // 0.523596.
+            if (!Util.ReadTolerance(textBoxAngleTolerance, out tolerance))
+            {
+                return false;
+            }
+            config.tessellationConfig.ANGULAR_TOL = tolerance * 0.0174532;
 
             //模型处理
             config.BODY_TO_NURBS = Convert.ToInt16(checkBodyToNurbs.IsChecked);
@@ -356,6 +377,7 @@ namespace IxneVan
             // directly.
             config.jtConfig.WRITE_RELEASE = Convert.ToInt16(comboBoxJtWriterVersion.Text);
             config.jtConfig.WRITE_EXPORT_TYPE = comboBoxJtWriterType.SelectedIndex;
+            return true;
         }
 
         /// <summary>
@@ -565,7 +587,7 @@ namespace IxneVan
             }
 
             // Slider 5 gives 0.5 + 9.5 * 0.5 = 5.250 (F3 format).
-            textBoxLineTolerance.Text = (0.5 + 9.5 * (10.0 - slider.Value) / 10).ToString("F3");
+            textBoxLineTolerance.Text = (0.5 + 9.5 * (10.0 - slider.Value) / 10).ToString("F3", CultureInfo.InvariantCulture);
             textBoxAngleTolerance.Text = aTol.ToString("F0");
 
             // Moving the slider turns both tolerances on, so the values it wrote are saved instead

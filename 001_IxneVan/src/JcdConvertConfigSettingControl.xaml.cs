@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -38,7 +39,7 @@ namespace IxneVan
 
         private void InitControl()
         {
-            textBoxLineTolerance.Text = config.LineTolerance.ToString();
+            textBoxLineTolerance.Text = config.LineTolerance.ToString(CultureInfo.InvariantCulture);
 
             // The stored JewelType is used directly as the combo box index.
             comboBoxJewelType.SelectedIndex = config.JewelType;
@@ -60,9 +61,9 @@ namespace IxneVan
                 return;
             }
             string path = localOpenFileDialog.FileName;
-            config = ConvertConfigUtil.LoadJcdConvertConfig(path);
+            JcdConvertConfig loadedConfig = ConvertConfigUtil.LoadJcdConvertConfig(path);
             // A status of -1 adds a specific message before the generic failure message. Any
-            // nonzero status skips the refresh of the controls.
+            // nonzero status keeps config and skips the refresh of the controls.
             if (ConvertConfigUtil.loadStatus != 0)
             {
                 if (-1 == ConvertConfigUtil.loadStatus)
@@ -73,6 +74,7 @@ namespace IxneVan
                 return;
             }
             // Refreshes the boxes from the newly loaded config.
+            config = loadedConfig;
             InitControl();
             System.Windows.MessageBox.Show(this.FindResource("importsuccess").ToString(), this.FindResource("prompt").ToString(), MessageBoxButton.OK, MessageBoxImage.Asterisk);
         }
@@ -91,7 +93,10 @@ namespace IxneVan
             string filename = dlg.FileName;
             if (result == true)
             {
-                SaveConfig();
+                if (!SaveConfig())
+                {
+                    return;
+                }
                 // SaveConfig runs first so the exported file holds what is in the boxes now, not
                 // the last loaded values.
                 ConvertConfigUtil.Save(config, filename);
@@ -102,9 +107,12 @@ namespace IxneVan
         public bool SaveConvertConfig(string convertConfigPath)
         {
             bool result = true;
-            // Writes the box values back into config before saving. Any parse exception from
-            // SaveConfig reaches the caller, and a normal return is always true.
-            SaveConfig();
+            // Writes the box values back into config before saving; false, with nothing saved,
+            // when the tolerance box holds no number.
+            if (!SaveConfig())
+            {
+                return false;
+            }
             ConvertConfigUtil.Save(config, convertConfigPath);
             return result;
         }
@@ -112,16 +120,25 @@ namespace IxneVan
         public string SaveConvertConfig()
         {
             // The box values are copied into config first, so the returned string matches the
-            // screen.
-            SaveConfig();
+            // screen; null when the tolerance box holds no number.
+            if (!SaveConfig())
+            {
+                return null;
+            }
             return ConvertConfigUtil.ToString(config);
         }
         
-        private void SaveConfig()
+        private bool SaveConfig()
         {
-            config.LineTolerance = System.Convert.ToDouble(textBoxLineTolerance.Text);
+            double tolerance;
+            if (!Util.ReadTolerance(textBoxLineTolerance, out tolerance))
+            {
+                return false;
+            }
+            config.LineTolerance = tolerance;
 
             config.JewelType = comboBoxJewelType.SelectedIndex;
+            return true;
         }
         private void treeView_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
