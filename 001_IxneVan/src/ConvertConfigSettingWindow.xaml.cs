@@ -287,6 +287,13 @@ namespace IxneVan
                     }
                 }   
 
+                // A task's settings are kept as they were when the editor refuses the values on
+                // screen.
+                if (null == strConfig)
+                {
+                    return;
+                }
+
                 // The key is the plain concatenation of the two format strings, matching the
                 // lookups in UpdateConvertConfigSettingControl and buttonOK_Click.
                 if (null != newTaskWindow)
@@ -342,8 +349,10 @@ namespace IxneVan
                         string ConfigFilePath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\TalraTo\IxneVan\6.2" + configRelativePath;
                         if (File.Exists(ConfigFilePath))
                         {
-                            TextReader textReader = new StreamReader(new FileStream(ConfigFilePath, FileMode.Open, FileAccess.Read), Encoding.Default);
-                            task.StrConfig = textReader.ReadToEnd();
+                            using (TextReader textReader = new StreamReader(new FileStream(ConfigFilePath, FileMode.Open, FileAccess.Read), Encoding.UTF8))
+                            {
+                                task.StrConfig = textReader.ReadToEnd();
+                            }
                             dicInputOutputFormatToConvertConfig.Add(inputOutputPath, task.StrConfig);
                         }
                     }

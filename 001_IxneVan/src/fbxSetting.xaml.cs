@@ -153,7 +153,7 @@ namespace IxneVan
 
             for (int i = 0; i < Options.infoList_Show.Count; i++)
             {
-                if (Options.infoList_Show[i].ConfigFile != string.Empty & Options.infoList_Show[i].ConfigFile.Length > 0)
+                if (Options.infoList_Show[i].OutputFormatExt == converterType && Options.infoList_Show[i].ConfigFile != string.Empty & Options.infoList_Show[i].ConfigFile.Length > 0)
                 {
                     return Environment.CurrentDirectory + "\\" + Options.infoList_Show[i].ConfigFile;
                 }
