@@ -129,41 +129,41 @@ namespace IxneVan
         {
             for (int i = 0; i < this.listToleranceLevel.Count; i++)
             {
-                // These checks are separate ifs, not else-ifs. Each one reads Level from the entry
-                // that may already have been replaced by an earlier branch.
+                // These checks are separate ifs, not else-ifs. An entry written back keeps its
+                // Level, so a later branch does not match it again.
                 if (this.listToleranceLevel[i].Level == 1)
                 {
-                    this.listToleranceLevel[i] = this.SetToleranceLevel(this.FindResource("lod1").ToString());
+                    this.listToleranceLevel[i] = this.SetToleranceLevel(this.FindResource("lod1").ToString(), 1);
                 }
 
                 if (this.listToleranceLevel[i].Level == 2)
                 {
-                    this.listToleranceLevel[i] = this.SetToleranceLevel(this.FindResource("lod2").ToString());
+                    this.listToleranceLevel[i] = this.SetToleranceLevel(this.FindResource("lod2").ToString(), 2);
                 }
 
                 if (this.listToleranceLevel[i].Level == 3)
                 {
-                    this.listToleranceLevel[i] = this.SetToleranceLevel(this.FindResource("lod3").ToString());
+                    this.listToleranceLevel[i] = this.SetToleranceLevel(this.FindResource("lod3").ToString(), 3);
                 }
 
                 if (this.listToleranceLevel[i].Level == 4)
                 {
-                    this.listToleranceLevel[i] = this.SetToleranceLevel(this.FindResource("lod4").ToString());
+                    this.listToleranceLevel[i] = this.SetToleranceLevel(this.FindResource("lod4").ToString(), 4);
                 }
 
                 if (this.listToleranceLevel[i].Level == 5)
                 {
-                    this.listToleranceLevel[i] = this.SetToleranceLevel(this.FindResource("lod5").ToString());
+                    this.listToleranceLevel[i] = this.SetToleranceLevel(this.FindResource("lod5").ToString(), 5);
                 }
 
                 if (this.listToleranceLevel[i].Level == 6)
                 {
-                    this.listToleranceLevel[i] = this.SetToleranceLevel(this.FindResource("lod6").ToString());
+                    this.listToleranceLevel[i] = this.SetToleranceLevel(this.FindResource("lod6").ToString(), 6);
                 }
             }
         }
 
-        private ToleranceConfig SetToleranceLevel(string strLODlevel)
+        private ToleranceConfig SetToleranceLevel(string strLODlevel, int level)
         {
             for (int i = 0; i < this.listToleranceShow.Count; i++)
             {
@@ -171,9 +171,7 @@ namespace IxneVan
                 // language is the same as when the list was built.
                 if (this.listToleranceShow[i].LODLevel == strLODlevel)
                 {
-                    // The new level number is the row's position plus one, so rows must stay in
-                    // level order: the first row becomes level 1, the sixth level 6.
-                    ToleranceConfig tolConfig = new ToleranceConfig(i + 1);
+                    ToleranceConfig tolConfig = new ToleranceConfig(level);
                     tolConfig.TolEntity.LinerTor = this.listToleranceShow[i].EntityLine;
                     tolConfig.TolEntity.AngleTor = this.listToleranceShow[i].EntityAngle;
                     tolConfig.TolQuilt.LinerTor = this.listToleranceShow[i].QuiltLine;
