@@ -222,8 +222,11 @@ namespace IxneVan
             // The old table is replaced, not added to. Each listed field must be present in every
             // entry, because a missing field throws here.
             infoList = new List<InOutPutInfo>();
-            StreamReader reader = new StreamReader(path);
-            string line = reader.ReadToEnd();
+            string line;
+            using (StreamReader reader = new StreamReader(path))
+            {
+                line = reader.ReadToEnd();
+            }
             JObject obj = JObject.Parse(line);
             JArray feats = (JArray)obj["FormatTable"];
             foreach (JToken feat in feats)
