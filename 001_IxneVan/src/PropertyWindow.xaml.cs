@@ -219,13 +219,14 @@ namespace IxneVan
         private void buttonUpload_Click(object sender, RoutedEventArgs e)
         {
             //判断是否安装了.Net Frame 3.5，左提示
-            RegistryKey ver35_key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\NET Framework Setup\\NDP\\v3.5");
-          
-            //如果没有安装，则提示
-            if (ver35_key == null || System.Convert.ToString(ver35_key.GetValue("Install")) != "1")
+            using (RegistryKey ver35_key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\NET Framework Setup\\NDP\\v3.5"))
             {
-                MessageBox.Show(this.FindResource("nofile").ToString(), this.FindResource("warning").ToString(), MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                return;
+                //如果没有安装，则提示
+                if (ver35_key == null || System.Convert.ToString(ver35_key.GetValue("Install")) != "1")
+                {
+                    MessageBox.Show(this.FindResource("nonet35").ToString(), this.FindResource("warning").ToString(), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    return;
+                }
             }
         }
 
