@@ -270,8 +270,8 @@ namespace IxneVan
                 slider.IsEnabled = true;
                 checkBoxLineTolerance.IsEnabled = true;
                 checkBoxAngleTolerance.IsEnabled = true;
-                textBoxLineTolerance.IsEnabled = true;
-                textBoxAngleTolerance.IsEnabled = true;
+                textBoxLineTolerance.IsEnabled = checkBoxLineTolerance.IsChecked == true;
+                textBoxAngleTolerance.IsEnabled = checkBoxAngleTolerance.IsChecked == true;
 
                 checkBoxLOD1.IsEnabled = false;
                 checkBoxLOD2.IsEnabled = false;

@@ -599,8 +599,8 @@ namespace IxneVan
                 this.slider.IsEnabled = true;
                 this.checkBoxLineTolerance.IsEnabled = true;
                 this.checkBoxAngleTolerance.IsEnabled = true;
-                this.textBoxLineTolerance.IsEnabled = true;
-                this.textBoxAngleTolerance.IsEnabled = true;
+                this.textBoxLineTolerance.IsEnabled = this.checkBoxLineTolerance.IsChecked == true;
+                this.textBoxAngleTolerance.IsEnabled = this.checkBoxAngleTolerance.IsChecked == true;
 
                 this.checkBoxLOD1.IsEnabled = false;
                 this.checkBoxLOD2.IsEnabled = false;
