@@ -145,7 +145,7 @@ namespace IxneVan
         /// <param name="e"></param>
         private void buttonOK_Click(object sender, RoutedEventArgs e)
         {
-            // SaveConfig is called on each tab there is. When one returns null, the dialog stays
+            // SaveConfig is called on each tab present. When one returns null, the dialog stays
             // open: it switches to the first tab and selects each tree's Special node.
             if ((config_svl != null && config_svl.SaveConfig() == null) || (config_svlx != null && config_svlx.SaveConfig() == null))
             {
@@ -337,7 +337,7 @@ namespace IxneVan
             {
                 config.ID = id;
 
-                // Each tab control there is is refreshed so it shows the imported values, including
+                // Each tab control present is refreshed so it shows the imported values, including
                 // the Special section.
                 if (config_svl != null)
                 {
