@@ -232,13 +232,13 @@ namespace IxneVan
             foreach (JToken feat in feats)
             {
                 InOutPutInfo io = new InOutPutInfo();
-                io.InputFormat = ((object)feat["InputFormat"]).ToString();
-                io.InputFormatExt = ((object)feat["InputFormatExt"]).ToString();
-                io.OutputFormat = ((object)feat["OutputFormat"]).ToString();
-                io.OutputFormatExt = ((object)feat["OutputFormatExt"]).ToString();
-                io.ConfigFile = ((object)feat["ConfigFile"]).ToString();
-                io.Input = ((object)feat["Input"]).ToString();
-                io.Output = ((object)feat["Output"]).ToString();
+                io.InputFormat = feat["InputFormat"].ToString();
+                io.InputFormatExt = feat["InputFormatExt"].ToString();
+                io.OutputFormat = feat["OutputFormat"].ToString();
+                io.OutputFormatExt = feat["OutputFormatExt"].ToString();
+                io.ConfigFile = feat["ConfigFile"].ToString();
+                io.Input = feat["Input"].ToString();
+                io.Output = feat["Output"].ToString();
                 infoList.Add(io);
             }
         }
