@@ -1199,7 +1199,7 @@ namespace IxneVan
         {
             // The combo box lives in a cell template, so its row object is found through the
             // ContentPresenter that hosts it.
-            EliminateWin el = ((((((e.OriginalSource as ComboBox).TemplatedParent as ContentPresenter).Content as EliminateWin)))) as EliminateWin;
+            EliminateWin el = ((e.OriginalSource as ComboBox).TemplatedParent as ContentPresenter).Content as EliminateWin;
             // STL rules take a file, so the comparison is fixed to Less and locked, and the file
             // button is turned on. B-rep rules lock the comparison but take typed text. Size rules
             // let the user pick the comparison.
@@ -1224,7 +1224,7 @@ namespace IxneVan
 
         private void SpecialTpye_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            LODToleranceConfigWin el = ((((((e.OriginalSource as ComboBox).TemplatedParent as ContentPresenter).Content as LODToleranceConfigWin)))) as LODToleranceConfigWin;
+            LODToleranceConfigWin el = ((e.OriginalSource as ComboBox).TemplatedParent as ContentPresenter).Content as LODToleranceConfigWin;
             if (el.Type == (int)FilterType.nStl)
             {
                 el.IsFile = true;
@@ -1237,7 +1237,7 @@ namespace IxneVan
 
         private void buttonSpecialAddFile_Click(object sender, RoutedEventArgs e)
         {
-            LODToleranceConfigWin el = (((((e.OriginalSource as Button).TemplatedParent as ContentPresenter).Content as LODToleranceConfigWin)));
+            LODToleranceConfigWin el = ((e.OriginalSource as Button).TemplatedParent as ContentPresenter).Content as LODToleranceConfigWin;
             System.Windows.Forms.OpenFileDialog openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
             openFileDialog1.Title = FindResource("selectfile").ToString();//选择文件夹//选择文件
             openFileDialog1.Filter = Options.openFilter;
@@ -1251,7 +1251,6 @@ namespace IxneVan
             {
                 return;
             }
-            string FileFullName = openFileDialog1.FileName;
             string FileName = openFileDialog1.SafeFileName;
 
             // Only the file name, without its directory, is stored in the rule.
@@ -1260,7 +1259,7 @@ namespace IxneVan
 
         private void buttonEliminateAddFile_Click(object sender, RoutedEventArgs e)
         {
-            EliminateWin el = (((((e.OriginalSource as Button).TemplatedParent as ContentPresenter).Content as EliminateWin)));
+            EliminateWin el = ((e.OriginalSource as Button).TemplatedParent as ContentPresenter).Content as EliminateWin;
             System.Windows.Forms.OpenFileDialog openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
             openFileDialog1.Title = FindResource("selectfile").ToString();//选择文件夹//选择文件
             openFileDialog1.Filter = Options.openFilter;
@@ -1274,7 +1273,6 @@ namespace IxneVan
             {
                 return;
             }
-            string FileFullName = openFileDialog1.FileName;
             string FileName = openFileDialog1.SafeFileName;
 
             // Only the file name, without its directory, is kept as the value.
