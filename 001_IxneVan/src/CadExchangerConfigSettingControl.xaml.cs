@@ -279,13 +279,12 @@ namespace IxneVan
         {
             // False, with nothing saved, when a tolerance box holds no number; a failure inside
             // Save surfaces as an exception.
-            bool bRet = true;
             if (!SaveConfig())
             {
                 return false;
             }
             ConvertConfigUtil.Save(config, convertConfigPath);
-            return bRet;
+            return true;
         }
 
         /// <summary>

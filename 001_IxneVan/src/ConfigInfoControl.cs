@@ -325,8 +325,6 @@ namespace IxneVan
         public bool SaveConvertConfig(string convertConfigPath)
         {
             // False, with nothing written, when SaveConfig refuses the values on screen.
-            bool bSuccessed = true;
-
             // 设置高级参数
             if (SaveConfig() == null)
             {
@@ -336,7 +334,7 @@ namespace IxneVan
             // 配置文件导出
             ConvertConfigUtil.Save(config, convertConfigPath);
 
-            return bSuccessed;
+            return true;
         }
 
         public string SaveConvertConfig()
@@ -741,11 +739,10 @@ namespace IxneVan
         {
             //设置分级档位
             double[] num = { 10, 12, 15, 18, 20, 30, 36, 45, 60 };
-            double ang = 0;
             // Slider 10 (fine) gives 10 degrees and slider 0 (coarse) gives 60. For example,
             // slider 5 gives 35, which snaps to 36; slider 7 gives 25, which sits midway between
             // 20 and 30 and snaps to 30.
-            ang = 10 + 50 * (10 - slider.Value) / 10.0;
+            double ang = 10 + 50 * (10 - slider.Value) / 10.0;
             for (int i = 0; i < 9; i++)
             {
                 if (ang <= num[i])

@@ -48,7 +48,6 @@ namespace IxneVan
             config = new ConvertConfig();
             xmldoc = new ConvertConfigUtil();
 
-            settingTake = new ConvertTask();
             settingTake = task;
 
             config.ID = task.ID;
@@ -62,7 +61,6 @@ namespace IxneVan
         {
             dbManager = new DBManager(Options.dbFilePath);
 
-            config = new ConvertConfig();
             xmldoc = new ConvertConfigUtil();
 
             config = tmpConfig;

@@ -135,7 +135,6 @@ namespace IxneVan
         /// </summary>
         private void InitControl()
         {
-            List<InOutPutInfo> tempInfoList = new List<InOutPutInfo>();
             foreach (InOutPutInfo inOutPutInfo in GetAllInputFileFormat())
             {
                 comboBoxInputFormat.Items.Add(inOutPutInfo.InputFormat);
@@ -474,7 +473,7 @@ namespace IxneVan
                     config = ConvertConfigUtil.Load(config, ConfigFilePath);
                 }
 
-                ConfigInfoControl dataControl = null;
+                ConfigInfoControl dataControl;
 
                 // The same CadConverter editor serves both SVL versions. The path decides the
                 // output extension passed to it.
@@ -490,7 +489,7 @@ namespace IxneVan
             }
             else if (configRelativePath == @"\Converters\CADExchanger\CADExchanger.config") 
             {
-                CadExchangerConvertConfig config = new CadExchangerConvertConfig();
+                CadExchangerConvertConfig config;
                 string strConfig;
                 if (dicInputOutputFormatToConvertConfig.ContainsKey(inputFormat + outputFormat)||(null != convertTask))
                 {
@@ -514,7 +513,7 @@ namespace IxneVan
             }
             else if (configRelativePath == @"\Converters\SVL2.0\RVMConverter\RVMConverter.config") 
             {
-                RvmConverterConfig config = new RvmConverterConfig();
+                RvmConverterConfig config;
                 string strConfig;
                 if (dicInputOutputFormatToConvertConfig.ContainsKey(inputFormat + outputFormat)||(null != convertTask))
                 {
@@ -538,7 +537,7 @@ namespace IxneVan
             }
             else if (configRelativePath == @"\Converters\SVL2.0\JcdConverter\JcdConverter.config") 
             {
-                JcdConvertConfig config = new JcdConvertConfig();
+                JcdConvertConfig config;
 
                 string strConfig;
                 if (dicInputOutputFormatToConvertConfig.ContainsKey(inputFormat + outputFormat)||(null != convertTask))
@@ -586,7 +585,6 @@ namespace IxneVan
                 return;
             }
             string inputFormat = comboBoxInputFormat.SelectedItem.ToString();
-            List<InOutPutInfo> tInfoLst = new List<InOutPutInfo>();
             List<InOutPutInfo> tempInfoList = GetOutputFileFormatByInputFileFormat(inputFormat);
 
             comboBoxOutputFormat.Items.Clear();

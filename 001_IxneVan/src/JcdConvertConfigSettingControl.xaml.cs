@@ -106,7 +106,6 @@ namespace IxneVan
 
         public bool SaveConvertConfig(string convertConfigPath)
         {
-            bool result = true;
             // Writes the box values back into config before saving; false, with nothing saved,
             // when the tolerance box holds no number.
             if (!SaveConfig())
@@ -114,7 +113,7 @@ namespace IxneVan
                 return false;
             }
             ConvertConfigUtil.Save(config, convertConfigPath);
-            return result;
+            return true;
         }
 
         public string SaveConvertConfig()

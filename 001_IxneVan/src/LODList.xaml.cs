@@ -54,8 +54,7 @@ namespace IxneVan
             {
                 if (this.listToleranceLevel[i].Level == 1)
                 {
-                    ToleranceShow tolShow = new ToleranceShow();
-                    tolShow = this.GetToleranceLevel(this.listToleranceLevel[i]);
+                    ToleranceShow tolShow = this.GetToleranceLevel(this.listToleranceLevel[i]);
                     // The level caption comes from the merged language dictionary, so it follows
                     // the language loaded by Options.LoadLangage.
                     tolShow.LODLevel = this.FindResource("lod1").ToString();
@@ -64,40 +63,35 @@ namespace IxneVan
 
                 if (this.listToleranceLevel[i].Level == 2)
                 {
-                    ToleranceShow tolShow = new ToleranceShow();
-                    tolShow = this.GetToleranceLevel(this.listToleranceLevel[i]);
+                    ToleranceShow tolShow = this.GetToleranceLevel(this.listToleranceLevel[i]);
                     tolShow.LODLevel = this.FindResource("lod2").ToString();
                     this.listToleranceShow.Add(tolShow);
                 }
 
                 if (this.listToleranceLevel[i].Level == 3)
                 {
-                    ToleranceShow tolShow = new ToleranceShow();
-                    tolShow = this.GetToleranceLevel(this.listToleranceLevel[i]);
+                    ToleranceShow tolShow = this.GetToleranceLevel(this.listToleranceLevel[i]);
                     tolShow.LODLevel = this.FindResource("lod3").ToString();
                     this.listToleranceShow.Add(tolShow);
                 }
 
                 if (this.listToleranceLevel[i].Level == 4)
                 {
-                    ToleranceShow tolShow = new ToleranceShow();
-                    tolShow = this.GetToleranceLevel(this.listToleranceLevel[i]);
+                    ToleranceShow tolShow = this.GetToleranceLevel(this.listToleranceLevel[i]);
                     tolShow.LODLevel = this.FindResource("lod4").ToString();
                     this.listToleranceShow.Add(tolShow);
                 }
 
                 if (this.listToleranceLevel[i].Level == 5)
                 {
-                    ToleranceShow tolShow = new ToleranceShow();
-                    tolShow = this.GetToleranceLevel(this.listToleranceLevel[i]);
+                    ToleranceShow tolShow = this.GetToleranceLevel(this.listToleranceLevel[i]);
                     tolShow.LODLevel = this.FindResource("lod5").ToString();
                     this.listToleranceShow.Add(tolShow);
                 }
 
                 if (this.listToleranceLevel[i].Level == 6)
                 {
-                    ToleranceShow tolShow = new ToleranceShow();
-                    tolShow = this.GetToleranceLevel(this.listToleranceLevel[i]);
+                    ToleranceShow tolShow = this.GetToleranceLevel(this.listToleranceLevel[i]);
                     tolShow.LODLevel = this.FindResource("lod6").ToString();
                     this.listToleranceShow.Add(tolShow);
                 }

@@ -23,7 +23,6 @@ namespace IxneVan
 
 		    public PropertyWindow(ConvertTask task)
 		    {
-				    taskProperty = new ConvertTask();
 					taskProperty = task;
 					this.InitializeComponent();
 		    }

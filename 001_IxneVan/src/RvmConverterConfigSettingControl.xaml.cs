@@ -40,16 +40,15 @@ namespace IxneVan
 
             // The localized header text is matched against resource strings. Both the general node
             // and the precision node open tab 0.
-            string s0 = item.Header as string;
-            string s1 = item.Name;
+            string header = item.Header as string;
             //生成配置
-            if (s0 == this.FindResource("generalconfig2").ToString() || s0 == this.FindResource("precisionconfig").ToString())
+            if (header == this.FindResource("generalconfig2").ToString() || header == this.FindResource("precisionconfig").ToString())
             {
                 this.tabControlRvmConverterConfigSetting.SelectedIndex = 0;
                 return;
             }
             //LOD设置
-            if (s0 == this.FindResource("lodconfig").ToString())
+            if (header == this.FindResource("lodconfig").ToString())
             {
                 this.tabControlRvmConverterConfigSetting.SelectedIndex = 1;
                 return;
@@ -229,16 +228,13 @@ namespace IxneVan
         /// </summary>
         public bool SaveConvertConfig(string convertConfigPath)
         {
-            //true:保存用户设置配置 false：保存默认配置
-            bool bflag = true;
-
             if (!SaveConfig())
             {
                 return false;
             }
 
             ConvertConfigUtil.Save(config, convertConfigPath);
-            return bflag;
+            return true;
         }
         public string SaveConvertConfig()
         {

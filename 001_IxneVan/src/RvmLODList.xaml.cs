@@ -48,43 +48,37 @@ namespace IxneVan
             {
                 if (listToleranceLevel[i].Level == 1)
                 {
-                    RvmToleranceShow rvmTolShow = new RvmToleranceShow();
-                    rvmTolShow = GetToleranceLevel(listToleranceLevel[i]);
+                    RvmToleranceShow rvmTolShow = GetToleranceLevel(listToleranceLevel[i]);
                     rvmTolShow.LODLevel = this.FindResource("lod1").ToString();
                     listToleranceShow.Add(rvmTolShow);
                 }
                 if (listToleranceLevel[i].Level == 2)
                 {
-                    RvmToleranceShow rvmTolShow = new RvmToleranceShow();
-                    rvmTolShow = GetToleranceLevel(listToleranceLevel[i]);
+                    RvmToleranceShow rvmTolShow = GetToleranceLevel(listToleranceLevel[i]);
                     rvmTolShow.LODLevel = this.FindResource("lod2").ToString();
                     listToleranceShow.Add(rvmTolShow);
                 }
                 if (listToleranceLevel[i].Level == 3)
                 {
-                    RvmToleranceShow rvmTolShow = new RvmToleranceShow();
-                    rvmTolShow = GetToleranceLevel(listToleranceLevel[i]);
+                    RvmToleranceShow rvmTolShow = GetToleranceLevel(listToleranceLevel[i]);
                     rvmTolShow.LODLevel = this.FindResource("lod3").ToString();
                     listToleranceShow.Add(rvmTolShow);
                 }
                 if (listToleranceLevel[i].Level == 4)
                 {
-                    RvmToleranceShow rvmTolShow = new RvmToleranceShow();
-                    rvmTolShow = GetToleranceLevel(listToleranceLevel[i]);
+                    RvmToleranceShow rvmTolShow = GetToleranceLevel(listToleranceLevel[i]);
                     rvmTolShow.LODLevel = this.FindResource("lod4").ToString();
                     listToleranceShow.Add(rvmTolShow);
                 }
                 if (listToleranceLevel[i].Level == 5)
                 {
-                    RvmToleranceShow rvmTolShow = new RvmToleranceShow();
-                    rvmTolShow = GetToleranceLevel(listToleranceLevel[i]);
+                    RvmToleranceShow rvmTolShow = GetToleranceLevel(listToleranceLevel[i]);
                     rvmTolShow.LODLevel = this.FindResource("lod5").ToString();
                     listToleranceShow.Add(rvmTolShow);
                 }
                 if (listToleranceLevel[i].Level == 6)
                 {
-                    RvmToleranceShow rvmTolShow = new RvmToleranceShow();
-                    rvmTolShow = GetToleranceLevel(listToleranceLevel[i]);
+                    RvmToleranceShow rvmTolShow = GetToleranceLevel(listToleranceLevel[i]);
                     rvmTolShow.LODLevel = this.FindResource("lod6").ToString();
                     listToleranceShow.Add(rvmTolShow);
                 }

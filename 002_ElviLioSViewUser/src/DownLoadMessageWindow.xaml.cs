@@ -55,7 +55,6 @@ namespace ElviLio.SViewUser
 
         private void downLoadButton_Click(object sender, RoutedEventArgs e)
         {
-            bool saveDownLoadModel = checkBox.IsChecked.Value;
             downLoadDataModel.saveFilePath = downLoadPathTextBox.Text.Trim();
             this.DialogResult = true;
             this.Close();

@@ -42,7 +42,7 @@ namespace ElviLio.SViewUser
                 return;
             }
 
-            string postString = "";
+            string postString;
             // Phone is tested before e-mail, and anything that is neither is sent as a user name,
             // so the login type depends on this order.
             bool isPhone = CheckMobile(textUserString);
