@@ -542,10 +542,10 @@ namespace IxneVan
             }
 
             // 2.2 特殊设置
-            int num = 1;
+            int lodCount = 1;
             if (System.Convert.ToBoolean(checkBoxCustomLOD.IsChecked))
             {
-                num = config.DefaultTolerance.listLevel.Count;
+                lodCount = config.DefaultTolerance.listLevel.Count;
             }
 
             config.listSpecialTolerance.Clear();
@@ -585,9 +585,9 @@ namespace IxneVan
                 }
                 // A rule with 3 levels when the limit is 2 stops the save here. Rules after it are
                 // not added, and the caller gets null.
-                if (lodtoleranceconfig.listLevel.Count > num)
+                if (lodtoleranceconfig.listLevel.Count > lodCount)
                 {
-                    string str = FindResource("unreasonablelodcount").ToString() + num;
+                    string str = FindResource("unreasonablelodcount").ToString() + lodCount;
                     System.Windows.MessageBox.Show(str, FindResource("warning").ToString(), MessageBoxButton.OK, MessageBoxImage.Warning);
                     return null;
                 }
@@ -738,28 +738,28 @@ namespace IxneVan
         private void slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             //设置分级档位
-            double[] num = { 10, 12, 15, 18, 20, 30, 36, 45, 60 };
+            double[] angleSteps = { 10, 12, 15, 18, 20, 30, 36, 45, 60 };
             // Slider 10 (fine) gives 10 degrees and slider 0 (coarse) gives 60. For example,
             // slider 5 gives 35, which snaps to 36; slider 7 gives 25, which sits midway between
             // 20 and 30 and snaps to 30.
             double ang = 10 + 50 * (10 - slider.Value) / 10.0;
             for (int i = 0; i < 9; i++)
             {
-                if (ang <= num[i])
+                if (ang <= angleSteps[i])
                 {
                     if (i == 0)
                     {
-                        ang = num[i];
+                        ang = angleSteps[i];
                         break;
                     }
-                    else if (num[i] - ang > ang - num[i - 1])
+                    else if (angleSteps[i] - ang > ang - angleSteps[i - 1])
                     {
-                        ang = num[i - 1];
+                        ang = angleSteps[i - 1];
                         break;
                     }
                     else
                     {
-                        ang = num[i];
+                        ang = angleSteps[i];
                         break;
                     }
                 }
@@ -894,10 +894,10 @@ namespace IxneVan
             // returns true.
             if (tabControl.SelectedIndex == 1 && tabControlSenior.SelectedIndex == 1)
             {
-                int num = 1;
+                int lodCount = 1;
                 if (System.Convert.ToBoolean(checkBoxCustomLOD.IsChecked))
                 {
-                    num = config.DefaultTolerance.listLevel.Count;
+                    lodCount = config.DefaultTolerance.listLevel.Count;
                 }
                 for (int i = 0; i < listViewSpecialTol.Items.Count; i++)
                 {
@@ -929,14 +929,14 @@ namespace IxneVan
                     }
                     // Uses the same limit as SaveConfig. On failure the other nodes are deselected
                     // so selection lands back on the special settings page.
-                    if (j > num)
+                    if (j > lodCount)
                     {
                         this.itemGeneral.IsSelected = false;
                         this.itemGeneral.IsExpanded = false;
                         this.itemFile.IsSelected = false;
                         this.itemLOD.IsSelected = false;
                         this.itemLog.IsSelected = false;
-                        string str = FindResource("unreasonablelodcount").ToString() + num;
+                        string str = FindResource("unreasonablelodcount").ToString() + lodCount;
                         MessageBox.Show(str, FindResource("warning").ToString(), MessageBoxButton.OK, MessageBoxImage.Warning);
                         return false;
                     }

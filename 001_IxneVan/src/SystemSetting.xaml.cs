@@ -11,20 +11,20 @@ namespace IxneVan
     /// </summary>
     public partial class SystemSetting : Window
     {
-        private MainWindow p_f1;
+        private MainWindow mainWindow;
         /// <summary>
         /// Takes the main window so OK can change its task service, task lists and new-task image
         /// directly.
         /// </summary>
-        public SystemSetting(MainWindow f1)
+        public SystemSetting(MainWindow mainWindow)
         {
-            p_f1 = f1;
+            this.mainWindow = mainWindow;
             InitializeComponent();
         }
 
 		private void Window_Initialized(object sender, EventArgs e)
 		{
-            int number = p_f1.convertService.GetMaxTaskCount();
+            int number = mainWindow.convertService.GetMaxTaskCount();
             // Any stored language other than "English" selects the Chinese item at index 0.
             if(Options.language == "English")
             {
@@ -44,7 +44,7 @@ namespace IxneVan
             int number = comboBoxMaxCount.SelectedIndex + 1;
             if(number >= 1 && number <= 10)
             {
-                p_f1.convertService.SetMaxTaskCount(number);
+                mainWindow.convertService.SetMaxTaskCount(number);
                 Options.maxTaskCount = number;
                 Options.WriteOptions("MaxTaskCount", Options.maxTaskCount.ToString());
             }else
@@ -61,11 +61,11 @@ namespace IxneVan
                 Options.WriteOptions("Language", Options.language);
                 string file = "Resources\\zh-cn.xaml";
                 // Both lists are cleared and rebuilt before the new resource file is loaded.
-                p_f1.listView.Items.Clear();
-                p_f1.listViewFinish.Items.Clear();
-                p_f1.InitList();
+                mainWindow.listView.Items.Clear();
+                mainWindow.listViewFinish.Items.Clear();
+                mainWindow.InitList();
                 Options.LoadLangage(file);
-                p_f1.imageNew.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"pack://application:,,,/image/newtask.png", UriKind.Absolute));
+                mainWindow.imageNew.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"pack://application:,,,/image/newtask.png", UriKind.Absolute));
             }
             else if(comboBoxLanguage.SelectedIndex == 1 && Options.language == "Chinese")
             {
@@ -73,11 +73,11 @@ namespace IxneVan
                 Options.language = "English";
                 Options.WriteOptions("Language", Options.language);
                 string file = "Resources\\en-us.xaml";
-                p_f1.listView.Items.Clear();
-                p_f1.listViewFinish.Items.Clear();
-                p_f1.InitList();
+                mainWindow.listView.Items.Clear();
+                mainWindow.listViewFinish.Items.Clear();
+                mainWindow.InitList();
                 Options.LoadLangage(file);
-                p_f1.imageNew.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"pack://application:,,,/image/newtask-en.png", UriKind.Absolute));
+                mainWindow.imageNew.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"pack://application:,,,/image/newtask-en.png", UriKind.Absolute));
             }
             this.Close();
 		}
