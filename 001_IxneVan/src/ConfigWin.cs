@@ -23,9 +23,9 @@ namespace IxneVan
         private Convert.Tasks.ConvertConfigUtil xmldoc;
         private string configPath;
 
-        private SView.Convert.Tasks.ConvertTask settingTake;
+        private SView.Convert.Tasks.ConvertTask settingTask;
 
-        private Dictionary<string,Configinfo> conifgDic=new Dictionary<string,Configinfo>();
+        private Dictionary<string,Configinfo> configDic=new Dictionary<string,Configinfo>();
 
         private ConfigInfoControl config_svl;
         private ConfigInfoControl config_svlx;
@@ -79,7 +79,7 @@ namespace IxneVan
                     info.ConfigPath = configPath;
                     // Dictionary.Add throws on a duplicate key. Each key is added at most once
                     // here, so this relies on Window_Initialized running only once per window.
-                    conifgDic.Add(".svl", info);
+                    configDic.Add(".svl", info);
                 }
                 else
                 {
@@ -101,7 +101,7 @@ namespace IxneVan
                     Configinfo info = new Configinfo();
                     info.Config = config;
                     info.ConfigPath = configPath;
-                    conifgDic.Add(".svlx", info);
+                    configDic.Add(".svlx", info);
                 }
                 else
                 {
@@ -123,7 +123,7 @@ namespace IxneVan
                     Configinfo info = new Configinfo();
                     info.Config = config;
                     info.ConfigPath = configPath;
-                    conifgDic.Add(".fbx", info);
+                    configDic.Add(".fbx", info);
                 }
                 else
                 {
@@ -175,7 +175,7 @@ namespace IxneVan
 
             // The config ID decides where changes are stored. "defaultConfig" is written to the
             // file at configPath. "tmpconfig" is only renamed in memory for the caller to detect.
-            // Any other ID is written to the database and copied into settingTake.
+            // Any other ID is written to the database and copied into settingTask.
             if (config.ID == "defaultConfig")
             {
                 Convert.Tasks.ConvertConfigUtil.Save(config, configPath);
@@ -188,7 +188,7 @@ namespace IxneVan
             {
                 string str = Convert.Tasks.ConvertConfigUtil.ToString(config);
                 dbManager.UpdateConfig(config.ID, str);
-                settingTake.StrConfig = str;
+                settingTask.StrConfig = str;
             }
 
             this.Close();
@@ -522,7 +522,7 @@ namespace IxneVan
     }
     /// <summary>
     /// Pairs one output format's loaded config with the path it was read from. Instances are keyed
-    /// by extension in conifgDic.
+    /// by extension in configDic.
     /// </summary>
     class Configinfo
     {

@@ -27,7 +27,7 @@ namespace IxneVan
         private string configPath;
 
         private string OutputFormat = ".svlx";
-        private ConvertTask settingTake;
+        private ConvertTask settingTask;
 
         public ConfigWindow()
         {
@@ -48,7 +48,7 @@ namespace IxneVan
             config = new ConvertConfig();
             xmldoc = new ConvertConfigUtil();
 
-            settingTake = task;
+            settingTask = task;
 
             config.ID = task.ID;
 
@@ -73,7 +73,7 @@ namespace IxneVan
         }
 
         /// <summary>
-        /// Raised from inside InitializeComponent, so every constructor sets config, settingTake,
+        /// Raised from inside InitializeComponent, so every constructor sets config, settingTask,
         /// configPath and OutputFormat before calling it. The ID picks the source: "defaultConfig"
         /// loads the settings file, "tmpconfig" keeps the object the caller passed in, and any
         /// other ID is a task ID.
@@ -100,14 +100,14 @@ namespace IxneVan
                 // A task with no saved settings starts from the settings file. Otherwise its own
                 // serialized settings are used. Either way the output format comes from the loaded
                 // settings, not from Options.
-                if (settingTake.StrConfig == null || settingTake.StrConfig == "")
+                if (settingTask.StrConfig == null || settingTask.StrConfig == "")
                 {
                     config = ConvertConfigUtil.Load(config, LoadConfigFile());
                     OutputFormat = config.OutputFormat.ToString();
                 }
                 else
                 {
-                    config = ConvertConfigUtil.LoadFromString(config, settingTake.StrConfig);
+                    config = ConvertConfigUtil.LoadFromString(config, settingTask.StrConfig);
                     OutputFormat = config.OutputFormat.ToString();
                 }
             }
@@ -225,7 +225,7 @@ namespace IxneVan
             {
                 string StrConfig = ConvertConfigUtil.ToString(config);
                 dbManager.UpdateConfig(config.ID, StrConfig);
-                settingTake.StrConfig = StrConfig;//保存配置文件
+                settingTask.StrConfig = StrConfig;//保存配置文件
             }
             this.Close();
         }
@@ -761,28 +761,28 @@ namespace IxneVan
 
         private void slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            double[] AngelValue = new double[] { 10.00, 12.00, 15.00, 18.00, 20.00, 30.00, 36.00, 45.00, 60.00 };
+            double[] AngleValue = new double[] { 10.00, 12.00, 15.00, 18.00, 20.00, 30.00, 36.00, 45.00, 60.00 };
             // The slider maps linearly onto 10..60 degrees: 10 at Value 10 ("High") and 60 at
-            // Value 0. The result is then snapped to the nearest entry in AngelValue. A tie goes
+            // Value 0. The result is then snapped to the nearest entry in AngleValue. A tie goes
             // to the larger entry, because only a strictly closer lower entry is taken. Example:
             // Value 5 gives 35; the first entry at or above 35 is 36, which is 1 away, while 30 is
             // 5 away, so the result is 36.
             double temAngle = 10 + 50 * (10 - slider.Value) / 10;
             for (int i = 0; i < 9; i++)
             {
-                if (temAngle <= AngelValue[i])
+                if (temAngle <= AngleValue[i])
                 {
                     if (i == 0)
                     {
-                        temAngle = AngelValue[i];
+                        temAngle = AngleValue[i];
                         break;
                     }
-                    else if (AngelValue[i] - temAngle > temAngle - AngelValue[i - 1])
+                    else if (AngleValue[i] - temAngle > temAngle - AngleValue[i - 1])
                     {
-                        temAngle = AngelValue[i - 1];
+                        temAngle = AngleValue[i - 1];
                         break;
                     }
-                    temAngle = AngelValue[i];
+                    temAngle = AngleValue[i];
                     break;
                 }
             }

@@ -622,10 +622,10 @@ namespace IxneVan
                 string inputFormat = comboBoxInputFormat.SelectedItem.ToString();
                 string outputFormat = comboBoxOutputFormat.SelectedItem.ToString();
                 string userConfigDir = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\TalraTo\IxneVan\6.2";
-                string confignRelativePath = GetConvertConfigFilePath(inputFormat, outputFormat);
-                string fileFullName = Environment.CurrentDirectory + confignRelativePath;
+                string configRelativePath = GetConvertConfigFilePath(inputFormat, outputFormat);
+                string fileFullName = Environment.CurrentDirectory + configRelativePath;
 
-                string userFileFullName = userConfigDir + confignRelativePath;
+                string userFileFullName = userConfigDir + configRelativePath;
 
                 if (File.Exists(fileFullName))
                 {

@@ -451,28 +451,28 @@ namespace IxneVan
         /// </summary>
         private void slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)//slider滑动条值改变
         {
-            double[] dAngeSetting = new double[] { 10, 12, 15, 18, 20, 30, 36, 45, 60 };
+            double[] dAngleSetting = new double[] { 10, 12, 15, 18, 20, 30, 36, 45, 60 };
             double dValue = 10 + 50 * (10 - slider.Value) / 10;
             for (int i = 0; i < 9; i++)
             {
-                if (dValue <= dAngeSetting[i])
+                if (dValue <= dAngleSetting[i])
                 {
                     if (i == 0)
                     {
-                        dValue = dAngeSetting[i];
+                        dValue = dAngleSetting[i];
                         break;
                     }
                     // When the value is equidistant from two entries, the larger entry is used.
                     // The raw angle is always between 10 and 60, so the loop always finds an
                     // entry.
-                    if (dAngeSetting[i] - dValue > dValue - dAngeSetting[i - 1])
+                    if (dAngleSetting[i] - dValue > dValue - dAngleSetting[i - 1])
                     {
-                        dValue = dAngeSetting[i - 1];
+                        dValue = dAngleSetting[i - 1];
                         break;
                     }
                     else
                     {
-                        dValue = dAngeSetting[i];
+                        dValue = dAngleSetting[i];
                         break;
                     }
                 }

@@ -51,15 +51,15 @@ namespace ElviLio.SViewUser
         {
             if (folderModelr == null)
             {
-                delteDataMethod(fileModelr.user_file_id);
+                deleteDataMethod(fileModelr.user_file_id);
             }
             else
             {
-                delteDataMethod(folderModelr.id);
+                deleteDataMethod(folderModelr.id);
             }
         }
 
-        private void delteDataMethod(string userFileId)
+        private void deleteDataMethod(string userFileId)
         {
             string online_id = LoginUserGlobal.OnlineId;
             string httpArg = string.Format("online_id={0}&user_file_id={1}", online_id, userFileId);

@@ -19,10 +19,10 @@ namespace ElviLio.SViewUser
         {
             InitializeComponent();
             downLoadDataModel = downLoadModel;
-            InitializeWinow();
+            InitializeWindow();
         }
 
-        private void InitializeWinow()
+        private void InitializeWindow()
         {
             nameLabel.Content = downLoadDataModel.name;
             if (string.IsNullOrEmpty(downLoadDataModel.downLoadType))

@@ -106,13 +106,13 @@ namespace ElviLio.SViewUser
         private bool CheckMail()
         {
             string textUserString = textBoxAccount.Text.Trim();
-            bool isMath = true;
+            bool isMatch = true;
             Regex mailReg = new Regex(@"^\s*([A-Za-z0-9_-]+(\.\w+)*@(\w+\.)+\w{2,5})\s*$");
             if (!mailReg.IsMatch(textUserString))
             {
-                isMath = false;
+                isMatch = false;
             }
-            return isMath;
+            return isMatch;
         }
 
         //取消登录

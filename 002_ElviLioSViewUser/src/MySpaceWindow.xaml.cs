@@ -32,7 +32,7 @@ namespace ElviLio.SViewUser
         /// </summary>
         private static int folderNum = 0;
 
-        private string CurOnlinId = LoginUserGlobal.OnlineId;
+        private string CurOnlineId = LoginUserGlobal.OnlineId;
 
         public  string savePath = UserUtility.DownloadDirectory;
         private string ModelType;
@@ -48,7 +48,7 @@ namespace ElviLio.SViewUser
         /// </summary>
         private void MySpaceRequestData(string folderId)
         {
-            string postData = string.Format("online_id={0}&parent_folder_id={1}", CurOnlinId, folderId);
+            string postData = string.Format("online_id={0}&parent_folder_id={1}", CurOnlineId, folderId);
             string http_path = UserUtility.GetServicePath() + "userspace/folders";
             string strResult = PostData.HttpPost(http_path, postData);
             if (string.IsNullOrEmpty(strResult))
@@ -259,7 +259,7 @@ namespace ElviLio.SViewUser
             SpaceFilesJson filesJson = MySpacelistView.SelectedItem as SpaceFilesJson;
             ShareModelWindow shareModelForm = new ShareModelWindow();
             shareModelForm.isFromMySpace = true;
-            shareModelForm.InitData(filesJson.name, filesJson.img, filesJson.size, filesJson.user_file_id, CurOnlinId);
+            shareModelForm.InitData(filesJson.name, filesJson.img, filesJson.size, filesJson.user_file_id, CurOnlineId);
             shareModelForm.ShowDialog();
         }
 

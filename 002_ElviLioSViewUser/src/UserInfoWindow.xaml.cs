@@ -20,7 +20,7 @@ namespace ElviLio.SViewUser
     public partial class UserInfoWindow : Window
     {
 
-        private String CurOnlinId = LoginUserGlobal.OnlineId;
+        private String CurOnlineId = LoginUserGlobal.OnlineId;
 
         String nickName = "";
         String image = "";
@@ -31,7 +31,7 @@ namespace ElviLio.SViewUser
 
         private void getUserInfo()
         {
-            String requestBody = string.Format("online_id={0}", CurOnlinId);
+            String requestBody = string.Format("online_id={0}", CurOnlineId);
 
 
             String jsonResult = PostData.HttpPost(UserUtility.GetServicePath() + "user/getinfo", requestBody);
@@ -75,7 +75,7 @@ namespace ElviLio.SViewUser
         public UserInfoWindow()
         {
             this.InitializeComponent();
-            if (CurOnlinId.Length > 0)
+            if (CurOnlineId.Length > 0)
             {
                 getUserInfo();
                 UILoadData();
