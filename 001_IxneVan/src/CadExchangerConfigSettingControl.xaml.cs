@@ -563,7 +563,7 @@ namespace IxneVan
             // This snaps the raw angle to the nearest entry in tolList. A tie goes to the larger
             // entry because the comparison is strict. For 35, 36 - 35 = 1 is not greater than 35 -
             // 30 = 5, so the result is 36. A raw value of 60 matches the last entry exactly.
-            for (int i = 0; i < 9; i++)
+            for (int i = 0; i < tolList.Length; i++)
             {
                 if(aTol <= tolList[i])
                 {

@@ -743,7 +743,7 @@ namespace IxneVan
             // slider 5 gives 35, which snaps to 36; slider 7 gives 25, which sits midway between
             // 20 and 30 and snaps to 30.
             double ang = 10 + 50 * (10 - slider.Value) / 10.0;
-            for (int i = 0; i < 9; i++)
+            for (int i = 0; i < angleSteps.Length; i++)
             {
                 if (ang <= angleSteps[i])
                 {

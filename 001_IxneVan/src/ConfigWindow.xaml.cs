@@ -768,7 +768,7 @@ namespace IxneVan
             // Value 5 gives 35; the first entry at or above 35 is 36, which is 1 away, while 30 is
             // 5 away, so the result is 36.
             double temAngle = 10 + 50 * (10 - slider.Value) / 10;
-            for (int i = 0; i < 9; i++)
+            for (int i = 0; i < AngleValue.Length; i++)
             {
                 if (temAngle <= AngleValue[i])
                 {

@@ -453,7 +453,7 @@ namespace IxneVan
         {
             double[] dAngleSetting = new double[] { 10, 12, 15, 18, 20, 30, 36, 45, 60 };
             double dValue = 10 + 50 * (10 - slider.Value) / 10;
-            for (int i = 0; i < 9; i++)
+            for (int i = 0; i < dAngleSetting.Length; i++)
             {
                 if (dValue <= dAngleSetting[i])
                 {
