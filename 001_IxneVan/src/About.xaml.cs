@@ -20,7 +20,7 @@ namespace IxneVan
 
         private void Window_Initialized(object sender, EventArgs e)
         {
-            if (Options.language == "English")
+            if (Options.language == Options.English)
             {
                 // Hidden, not Collapsed, keeps the space in the layout so the dialog size does not
                 // change by language.
@@ -62,7 +62,7 @@ namespace IxneVan
         private void Hyperlink_Click_1(object sender, RoutedEventArgs e)
         {
             // English setups get the English home page; all others get the default site.
-            if (Options.language == "English")
+            if (Options.language == Options.English)
             { Process.Start("http://www.vendor.example/index.php/Home/Index/index?l=en-us"); }
             else
             {

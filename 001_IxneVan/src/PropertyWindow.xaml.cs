@@ -50,7 +50,7 @@ namespace IxneVan
 
             // English shows the raw State enum name; any other language shows the localized
             // StateShow text.
-            if (Options.language == "English")
+            if (Options.language == Options.English)
             {
                 this.label4.Content = this.taskProperty.State;
             }
@@ -142,7 +142,7 @@ namespace IxneVan
             // Window_Initialized. After a refresh these labels show a snapshot and no longer
             // follow the task.
             this.labelName.Content = this.taskProperty.Name;
-            if (Options.language == "English")
+            if (Options.language == Options.English)
             {
                 this.label4.Content = this.taskProperty.State;
             }

@@ -26,7 +26,7 @@ namespace IxneVan
 		{
             int number = mainWindow.convertService.GetMaxTaskCount();
             // Any stored language other than "English" selects the Chinese item at index 0.
-            if(Options.language == "English")
+            if(Options.language == Options.English)
             {
                 comboBoxLanguage.SelectedIndex = 1;
             }else
@@ -46,7 +46,7 @@ namespace IxneVan
             {
                 mainWindow.convertService.SetMaxTaskCount(number);
                 Options.maxTaskCount = number;
-                Options.WriteOptions("MaxTaskCount", Options.maxTaskCount.ToString());
+                Options.WriteOptions(Options.MaxTaskCount, Options.maxTaskCount.ToString());
             }else
             {
                 // Returning here leaves the dialog open and skips any language change.
@@ -55,10 +55,10 @@ namespace IxneVan
             }
 
 			// Only a real switch reloads; picking the language already in use does nothing.
-			if (comboBoxLanguage.SelectedIndex == 0 && Options.language == "English")
+			if (comboBoxLanguage.SelectedIndex == 0 && Options.language == Options.English)
             {
-                Options.language = "Chinese";
-                Options.WriteOptions("Language", Options.language);
+                Options.language = Options.Chinese;
+                Options.WriteOptions(Options.Language, Options.language);
                 string file = "Resources\\zh-cn.xaml";
                 // Both lists are cleared and rebuilt before the new resource file is loaded.
                 mainWindow.listView.Items.Clear();
@@ -67,11 +67,11 @@ namespace IxneVan
                 Options.LoadLangage(file);
                 mainWindow.imageNew.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"pack://application:,,,/image/newtask.png", UriKind.Absolute));
             }
-            else if(comboBoxLanguage.SelectedIndex == 1 && Options.language == "Chinese")
+            else if(comboBoxLanguage.SelectedIndex == 1 && Options.language == Options.Chinese)
             {
 
-                Options.language = "English";
-                Options.WriteOptions("Language", Options.language);
+                Options.language = Options.English;
+                Options.WriteOptions(Options.Language, Options.language);
                 string file = "Resources\\en-us.xaml";
                 mainWindow.listView.Items.Clear();
                 mainWindow.listViewFinish.Items.Clear();
