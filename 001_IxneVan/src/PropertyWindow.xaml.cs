@@ -234,7 +234,7 @@ namespace IxneVan
             //如果不是指定格式，要弹出提示，必须为SVLX格式
 			      if (GetTaskOutputFormat(this.taskProperty.FileType, this.taskProperty.OutputFileType)!=".svlx")
             {
-                // Only jobs whose looked-up output extension is exactly ".svlx" can be shared; the
+                // Only tasks whose looked-up output extension is exactly ".svlx" can be shared; the
                 // comparison is case-sensitive.
                 MessageBox.Show(this.FindResource("notsvlxfile").ToString(), this.FindResource("warning").ToString(), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return;

@@ -8,7 +8,7 @@ using Xunit;
 namespace IxneVan.Tests
 {
     /// <summary>
-    /// The start's options, run on the files the build ships in the output folder.
+    /// The options read at startup, run on the files the build ships in the output folder.
     /// </summary>
     public class StartTests : IDisposable
     {
